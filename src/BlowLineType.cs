@@ -1,0 +1,8 @@
+/// <summary>
+/// Axis of a line blast.
+/// </summary>
+public enum BlowLineType
+{
+    Horizontal,
+    Vertical
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Axis along which the responder moves.
+/// </summary>
+public enum BoardUIResponderMovementType
+{
+    HorizontalMovement,
+    VerticalMovement
+}

@@ -1,0 +1,68 @@
+/// <summary>
+/// Message kinds for OnSetValue; values are positional, so insert new ones only before
+/// BVT_LastValue.
+/// </summary>
+public enum BoardValueType
+{
+    BVT_Null,
+    BVT_OnMouseDown,
+    BVT_CheckGems,
+    BVT_OnCellMouseLeave,
+    BVT_OnCellMouseEnter,
+    BVT_AllLevelStuffCleared,
+    BVT_CascadesFinished,
+    BVT_OutOfMoves,
+    BVT_ChipGet,
+    BVT_ChipFall,
+    BVT_TileGet,
+    BVT_CheckLevel,
+    BVT_CheckCrate,
+    BVT_CameraMoves,
+    BVT_GlowChipExplosion,
+    BVT_HiddenItemFound,
+    BVT_CollectItem,
+    BVT_CellBecomeVisibleOnMap,
+    BVT_RevealVeinsOnMap,
+    BVT_NewAreaUnlocked,
+    BVT_ObstacleEyeButtonPress,
+    BVT_FlyUsingPortal,
+    BVT_UnlockObstacle,
+    BVT_UnlockPortalLockedArea,
+    BVT_UnlockTreasureChest,
+    BVT_MouseLeaveOnUI,
+    BVT_ReceiveResource,
+    BVT_CaveLevelFinished,
+    BVT_NoMoreMove,
+    BVT_AllChipsCleared,
+    BVT_PowerUpUsed,
+    BVT_UpdateGoldBarsCounter,
+    BVT_EndBonus,
+    BVT_OnUIClicked,
+    /// <summary>
+    /// Fixed at 35, which matches the position it would take anyway, so inserting above it breaks
+    /// the sequence.
+    /// </summary>
+    BVT_AllLevelTilesCleared = 35,
+    BVT_CollectPortalGem,
+    BVT_QuickReloadLevel,
+    BVT_MouseLeaveFromUI,
+    BVT_UnloadLevel,
+    BVT_ShineLevelTiles,
+    BVT_SaveLevel,
+    BVT_RestoreLevel,
+    BVT_UnlockTreasureChestByCheat,
+    BVT_DepleteVeinByCheat,
+    BVT_MovingToNewBoard,
+    BVT_ShowPortalSlots,
+    BVT_OnMouseDownOnCell,
+    BVT_BattleLevelFinished,
+    BVT_CollectGemBlockerKey,
+    BVT_CheckGemBlockerKey,
+    BVT_CameraMovesToBoard,
+    BVT_PowerUpCollected,
+    BVT_ClearFogOnCell,
+    BVT_ReturnPowerUp,
+    BVT_CameraMovedToBoard,
+    BVT_WonGold,
+    BVT_LastValue
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Serializable so cave progress can be saved with assets.
+/// </summary>
+[System.Serializable]
+public enum ECaveState {
+	NotVisited,
+	Visited,
+	Completed
+}

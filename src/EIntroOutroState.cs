@@ -1,0 +1,10 @@
+/// <summary>
+/// Each intro and outro goes from needed to showed.
+/// </summary>
+public enum EIntroOutroState
+{
+    IntroNeeded,
+    IntroShowed,
+    OutroNeeded,
+    OutroShowed
+}
