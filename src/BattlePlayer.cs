@@ -5,5 +5,6 @@ public enum BattlePlayer
 {
     None = 0,
     Player,
-    Enemy
+    Enemy,
+    Common
 }

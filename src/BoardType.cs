@@ -7,5 +7,6 @@ public enum BoardType
     Challenge,
     Cave,
     Battle,
+    Castle,
     None
 }

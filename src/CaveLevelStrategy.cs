@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RalneRo.PersistantDataController;
 
 /// <summary>
 /// Drives the cave area: each dirt tile cleared below the deepest line so far moves the camera and

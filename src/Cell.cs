@@ -701,7 +701,7 @@ public class Cell : MonoBehaviour
 
     public bool IsGemBlockerKey()
     {
-        return (ChipType >= ChipType.GB_Key_Lock && ChipType <= ChipType.GB_Key_Heart);
+        return (ChipType >= ChipType.BlueGemBlocker && ChipType <= ChipType.GreenGemBlocker);
     }
 
     public bool IsBorder()

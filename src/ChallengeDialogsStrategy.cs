@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RalneRo.PersistantDataController;
 
 /// <summary>
 /// Shows the challenge greeting dialog once per user, then keeps a bubble dialog shown and

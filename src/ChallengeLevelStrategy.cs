@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RalneRo.PersistantDataController;
 
 /// <summary>
 /// Only runs queued actions each frame; it has no other board rules.

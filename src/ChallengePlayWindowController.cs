@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using Match3;
 
 /// <summary>
 /// Pre-level window for a challenge level: shows the level, fewest-moves target and badge state,

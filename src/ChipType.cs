@@ -25,5 +25,7 @@ public enum ChipType
     OrangeGemBlocker,
     RedGemBlocker,
     GreenGemBlocker,
+    UnderChip,
+    White_Cucumber,
     AvailableForPlacement = 999
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RalneRo.PersistantDataController;
 
 /// <summary>
 /// Collects level tiles by area and makes those of the active area shine at intervals that grow

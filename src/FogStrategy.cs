@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RalneRo.PersistantDataController;
 
 /// <summary>
 /// Clears fog next to cleared cells; the fog cell becomes normal after its fade.

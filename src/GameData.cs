@@ -220,6 +220,14 @@ public class GameData
         RT_RoyalCommendation=17,
     };
 
+    public enum AudioClips
+    {
+        rewarding_chime_2,
+        slow_machine_slot_stop,
+        slow_machine_coin_drop,
+        slot_machine_level_pull
+    }
+
     public void LoadMapData() {
     }
 

@@ -441,7 +441,7 @@ public class GemBlockerStrategy : IBoardStrategy {
 					tc.Locked = false;
 					_board.MatchBoardData.AreaData[tc.AreaIndex].GemBlockerKeys -= 1;
 					_board.SetMustRefresh(tc.AreaIndex, RefreshType.RT_Normal);
-					_board.UpdateBoardStatistic(force:false);
+					_board.UpdateBoardStatistic(false);
 					
 					CheckEffects();
 				});

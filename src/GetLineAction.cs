@@ -33,7 +33,7 @@ public class GetLineAction : ZAction
 		}
 		
 		BoardPos pos = _startingCell.BoardPos;
-		if (_lineType == BlowLineType.Horisontal)
+		if (_lineType == BlowLineType.Horizontal)
 		{
 			GameObject effectNode = MatchAnimFabrik.InstantiateBoardEffect("ComboBlowH", _startingCell.gameObject);
 			Object.Destroy(effectNode, 2);
@@ -56,7 +56,7 @@ public class GetLineAction : ZAction
 		// fog, web, rock items, gem blockers, borders and the board edge cut the line.
 		for (int i = 1; i <= 20; i++)
 		{
-			Cell aCell = _board.GetCell (pos + new BoardPos( _lineType == BlowLineType.Horisontal ? i : 0,  _lineType == BlowLineType.Vertical ? i : 0) );
+			Cell aCell = _board.GetCell (pos + new BoardPos( _lineType == BlowLineType.Horizontal ? i : 0,  _lineType == BlowLineType.Vertical ? i : 0) );
 			if (!GetNextCell (aCell, i))
 			{
 				break;
@@ -65,7 +65,7 @@ public class GetLineAction : ZAction
 		
 		for (int i = 1; i <= 20; i++)
 		{
-			Cell aCell = _board.GetCell (pos - new BoardPos( _lineType == BlowLineType.Horisontal ? i : 0,  _lineType == BlowLineType.Vertical ? i : 0) );
+			Cell aCell = _board.GetCell (pos - new BoardPos( _lineType == BlowLineType.Horizontal ? i : 0,  _lineType == BlowLineType.Vertical ? i : 0) );
 			if (!GetNextCell (aCell, i))
 			{
 				break;
@@ -132,7 +132,7 @@ public class GetLineAction : ZAction
 				// Pan is 0.1 per cell of offset, so 3 cells left gives -0.3. Offsets past 10 reach
 				// Unity's pan limit of ±1.
 				BoardPos offset = cell.BoardPos - _startingCell.BoardPos;
-				int distance = _lineType == BlowLineType.Horisontal ? offset.x : offset.y;
+				int distance = _lineType == BlowLineType.Horizontal ? offset.x : offset.y;
 				GameObject soundNode = new GameObject();
 				soundNode.name = "_playPanSounds";
 				soundNode.transform.SetParent(cell.transform);

@@ -39,11 +39,11 @@ public class ItemSlotUIController : MonoBehaviour {
 
 		// The range checks rely on the declaration order of GameData.ShopItemType; an item outside
 		// every range keeps reward type None and grants nothing when bought.
-		if(_shopItemType >= GameData.ShopItemType.GoldRock && _shopItemType <= GameData.ShopItemType.GoldChestBig)
+		if(_shopItemType >= GameData.ShopItemType.BagOfGold && _shopItemType <= GameData.ShopItemType.StorehouseOfGold)
 		{
 			_rewardType = ShopRewardType.Gold;
 		}
-		else if(_shopItemType >= GameData.ShopItemType.Feathers25 && _shopItemType <= GameData.ShopItemType.Feathers200)
+		else if(_shopItemType >= GameData.ShopItemType.PhoenixFeather && _shopItemType <= GameData.ShopItemType.PhoenixFeathers9)
 		{
 			_rewardType = ShopRewardType.Pheather;
 		}
@@ -51,11 +51,11 @@ public class ItemSlotUIController : MonoBehaviour {
 		{
 			_rewardType = ShopRewardType.Key;
 		}
-		else if(_shopItemType >= GameData.ShopItemType.GoldTokens20 && _shopItemType <= GameData.ShopItemType.GoldTokens100)
+		else if(_shopItemType >= GameData.ShopItemType.SlotToken && _shopItemType <= GameData.ShopItemType.SlotTokens10)
 		{
 			_rewardType = ShopRewardType.Token;
 		}
-		else if(_shopItemType >= GameData.ShopItemType.GoldTickets10 && _shopItemType <= GameData.ShopItemType.GoldTickets30)
+		else if(_shopItemType >= GameData.ShopItemType.TradeTicket && _shopItemType <= GameData.ShopItemType.TradeTickets10)
 		{
 			_rewardType = ShopRewardType.Ticket;
 		}

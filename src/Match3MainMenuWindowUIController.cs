@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DB;
 
 /// <summary>
 /// Контроллер сцены с мэтчем
@@ -39,11 +38,11 @@ public class Match3MainMenuWindowUIController : BaseUIController
 
         // While an intro or outro is pending, music waits until OnIntroOutroShowed fires, so the
         // music never plays over that window.
-        if (Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.Intro || Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.OutroNeeded)
+        if (Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.IntroNeeded || Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.OutroNeeded)
         {
             EventData eventData = new EventData("OnOpenFormNeededEvent");
             eventData.Data["form"] = UIConsts.FORM_ID.INTRO_OUTRO_WINDOW;
-            if (Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.Intro)
+            if (Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.IntroNeeded)
             {
                 eventData.Data["parameter"] = "intro";
             }

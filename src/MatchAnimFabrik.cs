@@ -83,7 +83,7 @@ public class MatchAnimFabrik
     /// <returns>The UI chip object.</returns>
     /// <param name="chipType">Chip type.</param>
     /// <param name="parent">Parent.</param>
-    public static GameObject InstantiateChipUIObject(ChipType chipType, GameObject parent)
+    public static GameObject InstantiateChipUIObject(ChipType chipType, GameObject parent = null)
     {
         string name = string.Empty;
         

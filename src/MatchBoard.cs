@@ -267,7 +267,7 @@ public class MatchBoard : ZActionWorker
 				Cell cell = MapData.GetCell(row, col);
 				ChipType cellId = cell.ChipType;
 				
-				if((cellId >= ChipType.Amber &&  cellId <= ChipType.Violet))
+				if((cellId >= ChipType.Food &&  cellId <= ChipType.WhiteOwl))
 				{
 					if(cellId == colCellId)
 					{
@@ -308,7 +308,7 @@ public class MatchBoard : ZActionWorker
 				Cell cell = MapData.GetCell(row, col);
 				ChipType cellId = cell.ChipType;
 				
-				if((cellId >= ChipType.Amber &&  cellId <= ChipType.Violet))
+				if((cellId >= ChipType.Food &&  cellId <= ChipType.WhiteOwl))
 				{
 					if(cellId == rowCellId)
 					{
@@ -1087,7 +1087,7 @@ public class MatchBoard : ZActionWorker
 	/// </summary>
 	public void UseMove()
 	{
-		if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+		if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
 		{
 			if(!Singleton<GameManager>.Instance.Player.RelaxedMode)
 			{
@@ -1194,7 +1194,7 @@ public class MatchBoard : ZActionWorker
 	/// </summary>
 	private void ReshuffleChips()
 	{
-		if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+		if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
 		{
 			for (int x = (int)ActiveRect.x; x < ActiveRect.z; ++x)
 			{
@@ -1349,7 +1349,7 @@ public class MatchBoard : ZActionWorker
 					MatchBoardData.BadgeStatistic.AllCleared = false;
 					MatchBoardData.BadgeStatistic.TriggeredLevelTilesCleared = false;
 				}
-				else if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+				else if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
 				{
 					MatchBoardData.BadgeStatistic.TriggeredLevelTilesCleared = false;
 					MatchBoardData.BadgeStatistic.AllCleared = false;
@@ -1357,9 +1357,9 @@ public class MatchBoard : ZActionWorker
 				}
 			}
 			//level tiles only
-			else if(MatchBoardData.BadgeStatistic.ClearedLevelTiles >= MatchBoardData.BadgeStatistic.TotalLevelTiles && BoardState == GameBoardState.GBS_None)
+			else if(MatchBoardData.BadgeStatistic.ClearedLevelTiles >= MatchBoardData.BadgeStatistic.TotalLevelTiles && BoardState == GameBoardState.GBS_Normal)
 			{
-				if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+				if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
 				{
 					BoardState = GameBoardState.GBS_LevelTilesCleared;
 					SetBoardValue(BoardValueType.BVT_AllLevelTilesCleared);
@@ -1374,11 +1374,11 @@ public class MatchBoard : ZActionWorker
                    MatchBoardData.ActiveAreaData.BoardType != BoardType.Battle &&
                    MatchBoardData.ActiveAreaData.BoardType != BoardType.Cave)
 				{
-					if(BoardState == GameBoardState.GBS_None || BoardState == GameBoardState.GBS_LevelTilesCleared)
+					if(BoardState == GameBoardState.GBS_Normal || BoardState == GameBoardState.GBS_LevelTilesCleared)
 					{
 						if (PauseType == BoardPauseType.BPT_None)
 						{
-							if(BoardState == GameBoardState.GBS_None)
+							if(BoardState == GameBoardState.GBS_Normal)
 							{
 								MouseState.MouseDown(Vector2.zero, 1);
 
@@ -1696,7 +1696,7 @@ public class MatchBoard : ZActionWorker
 		SetBoardValue(type, 0, 0f, BoardPos.Zero);
 	}
 	
-	public void SetBoardValue(BoardValueType type, int id, float value, BoardPos boardPos)
+	public void SetBoardValue(BoardValueType type, int id, float value = 0f, BoardPos boardPos = default(BoardPos))
 	{
 		foreach(var strategy in _strategiesList)
 		{
@@ -1916,7 +1916,7 @@ public class MatchBoard : ZActionWorker
     {
         if(!Singleton<GameManager>.Instance.Player.IsTutorialShowed("39"))
         {
-            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
             {
                 List<Cell> cells = FindAllIceCellsOnBoard();
 
@@ -1958,7 +1958,7 @@ public class MatchBoard : ZActionWorker
     {
         if(!Singleton<GameManager>.Instance.Player.IsTutorialShowed("42"))
         {
-            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
             {
                 List<Cell> cells = FindAllCellsOnBoardWithType(CellType.CT_SpiderWeb);
 
@@ -1999,7 +1999,7 @@ public class MatchBoard : ZActionWorker
     {
         if(!Singleton<GameManager>.Instance.Player.IsTutorialShowed("45"))
         {
-            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
             {
                 List<Cell> cells = FindAllCellsOnBoardWithType(CellType.CT_GemBlocker);
 
@@ -2040,7 +2040,7 @@ public class MatchBoard : ZActionWorker
     {
         if(!Singleton<GameManager>.Instance.Player.IsTutorialShowed("48"))
         {
-            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
             {
                 List<Cell> cells = FindAllCellsOnBoardWithType(CellType.CT_Fog);
 
@@ -2081,7 +2081,7 @@ public class MatchBoard : ZActionWorker
     {
         if(!Singleton<GameManager>.Instance.Player.IsTutorialShowed("49"))
         {
-            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Default)
+            if(MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
             {
                 List<Cell> cells = FindAllCellsOnBoardWithType(CellType.CT_IronBars);
 

@@ -143,8 +143,8 @@ public class MatchManager : MonoBehaviour  {
     void Start()
     {
         Singleton<GameManager>.Instance.EventManager.CallOnShowLoaderEvent(null);
-        Singleton<GameManager>.Instance.AtlasFramesCache.PreloadAtlasFrames(Match3.MatchConsts.CELLS_ATLAS);
-        Singleton<GameManager>.Instance.AtlasFramesCache.PreloadAtlasFrames(Match3.MatchConsts.CHIPS_ATLAS);
+        Singleton<GameManager>.Instance.AtlasFramesCache.PreloadAtlasFrames(MatchConsts.CELLS_ATLAS);
+        Singleton<GameManager>.Instance.AtlasFramesCache.PreloadAtlasFrames(MatchConsts.CHIPS_ATLAS);
         Singleton<GameManager>.Instance.Settings.User.LastLevelWinTrigger = false;
         
         // This holds the start time until OnMapLoaded turns it into the elapsed load time.

@@ -169,7 +169,7 @@ public class MiniMap : MonoBehaviour
 
 		foreach(KeyValuePair<int, FieldAreaData> pair in Singleton<GameManager>.Instance.Player.MatchBoardData.AreaData)
 		{
-			if(pair.Value.BoardType != BoardType.Regular && pair.Value.BoardType != BoardType.Battle)
+			if(pair.Value.BoardType != BoardType.Normal && pair.Value.BoardType != BoardType.Battle)
 			{
 				continue;
 			}
@@ -475,7 +475,7 @@ public class MiniMap : MonoBehaviour
 							else
 							{
 								area = item.Value.Index;
-								if(item.Value.BoardType != BoardType.Regular)
+								if(item.Value.BoardType != BoardType.Normal)
 								{
 									// A click on an opened non-regular area falls back to the
 									// nearest opened area centre, and that fallback may pick any
@@ -625,7 +625,7 @@ public class MiniMap : MonoBehaviour
                 string key = "chest" + item.Id.ToString();
 
                 Transform result = null;
-                if(item.Type == TreasureChestType.Gold)
+                if(item.Type == TreasureChestType.TCT_ItemGold)
                 {
                     result = AttachIcon(key, MiniMapGoldChestPrefab, new Vector2(mx, my),0f,0f);
                 }
@@ -791,7 +791,7 @@ public class MiniMap : MonoBehaviour
                 string key = "chest" + item.Id.ToString();
 
                 MiniMapItem item2 = null;
-                if(item.Type == TreasureChestType.Gold)
+                if(item.Type == TreasureChestType.TCT_ItemGold)
                 {
                     Transform result = AttachIcon(key, MiniMapGoldChestPrefab, new Vector2(mx, my),0f,0f);
                     if(result != null)
@@ -1153,7 +1153,7 @@ public class MiniMap : MonoBehaviour
 		FieldAreaData area = Singleton<GameManager>.Instance.Player.MatchBoardData.AreaData[id];
 		// Only regular boards can become the current area; battle and cave areas leave
 		// _currentArea unchanged.
-		if(area.BoardType != BoardType.Regular)
+		if(area.BoardType != BoardType.Normal)
 		{
 			return;
 		}

@@ -19,9 +19,9 @@ public class MinigamesList : MonoBehaviour
     {
         _buttons = new List<MinigameSelectionButton>();
 
-        // Iterates every enum value from Pipes up to the None sentinel, so this depends on the
+        // Iterates every enum value from Pipes up to the Last sentinel, so this depends on the
         // enum's declaration order.
-        for (EMinigameType i = EMinigameType.Pipes; i < EMinigameType.None; ++i)
+        for (EMinigameType i = EMinigameType.Pipes; i < EMinigameType.Last; ++i)
         {
             var buttonsNum = 10;
 

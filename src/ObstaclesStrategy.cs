@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Profiling;
 using TObject.Shared;
 
 public class ObstaclesStrategy : IBoardStrategy
@@ -534,7 +533,7 @@ public class ObstaclesStrategy : IBoardStrategy
         int rvWeight = 0;
         for (int j = 0; j < oData.Cells.Count; j++) {
             Cell testCell = oData.Cells[j];
-            if (!testCell.Enabled && testCell.BlockerGameObject == null && testCell.ChipType == ChipType.CHIP_None && testCell.AreaIndex >= 0 && testCell.DisabledByObstacle == true) {
+            if (!testCell.Enabled && testCell.BlockerGameObject == null && testCell.ChipType == ChipType.None && testCell.AreaIndex >= 0 && testCell.DisabledByObstacle == true) {
                 int x = testCell.BoardPos.x;
                 int y = testCell.BoardPos.y;
 
@@ -792,7 +791,7 @@ public class ObstaclesStrategy : IBoardStrategy
         
         // The hover timer runs only while the board is idle or showing the level-cleared state.
         // After POPUP_SHOW_DELAY (0.2 s) on the same cell, the popup opens.
-        if ( board.BoardState == GameBoardState.GBS_Idle || board.BoardState == GameBoardState.GBS_LevelTilesCleared ) {
+        if ( board.BoardState == GameBoardState.GBS_Normal || board.BoardState == GameBoardState.GBS_LevelTilesCleared ) {
             if ( _overCell && !_popupVisible && !_popupBlocked && !_overUi ) {
                 // CHECK IF MOUSE IS HOVERING OVER OBSTACLE
                 _overTimer += dt;

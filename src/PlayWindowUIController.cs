@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using Match3;
 
 public class PlayWindowUIController : BaseUIController
 {

@@ -2,7 +2,6 @@ using Match3;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Match3.Tasks;
 
 /// <summary>
 /// Holds collected portal gems, one per slot; a slot counts as free when it has no children.

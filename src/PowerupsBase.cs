@@ -193,7 +193,7 @@ public class PowerUpsBase : ZAction
         Singleton<GameManager>.Instance.EventManager.CallOnRemoveMatch3Cursor(eventData);
     }
 
-    public static void AttachPowerUpCursor( GameData.PowerUpType type, bool stuckedCursor )
+    public static void AttachPowerUpCursor( GameData.PowerUpType type, bool stuckedCursor = false )
     {
         EventData eventData = new EventData("OnSetMatch3Cursor");
         eventData.Data["cursor"] = type.ToString();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using Prime31.TransitionKit;
-using DG.Tweening;
 using System;
 
 /// <summary>

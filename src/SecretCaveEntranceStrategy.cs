@@ -310,10 +310,10 @@ public class SecretCaveEntranceStrategy : IBoardStrategy
 			_activeCaveIndex = save.ActiveCaveIndex;
 			foreach (KeyValuePair<int, SecretCaveEntranceData.SecretCaveEntranceDataState> entry in save.EntrancesStates)
 			{
-				int id = entry.Key;
+				int entryId = entry.Key;
 				// The indexer throws if a saved id no longer matches a cave layer that has cells
 				// on this board.
-				SecretCaveEntranceData data = _entrances[id];
+				SecretCaveEntranceData data = _entrances[entryId];
 				data.State = entry.Value;
 
 				bool caveCompleted = false;

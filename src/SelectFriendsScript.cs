@@ -79,7 +79,7 @@ public class SelectFriendsScript : MonoBehaviour
         }
 
         //Request
-        if (_windowType == SelectFriendsUIController.WindowType.Lives)
+        if (_windowType == SelectFriendsUIController.WindowType.AskForLives)
         {
             GameManager.Instance.Facebook.AskForLivesFromFriendsRequest(listIDs);
         }

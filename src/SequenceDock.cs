@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using App42.DataAccess;
 
 /// <summary>
 /// Shows the five-chip target order for one side (Player, Enemy or Common board) and lights one
@@ -350,8 +349,8 @@ public class SequenceDock : MonoBehaviour
             }
             for (int i = 0; i < GameManager.Instance.Player.MatchBoardData.AreaData.Count; ++i)
             {
-                AreaData areaData = GameManager.Instance.Player.MatchBoardData.AreaData[i];
-                if (areaData.Index != areaIndex && areaData.BoardType == BoardType.Match3)
+                FieldAreaData areaData = GameManager.Instance.Player.MatchBoardData.AreaData[i];
+                if (areaData.Index != areaIndex && areaData.BoardType == BoardType.Normal)
                 {
                     int ai = areaData.Index;
                     if (GameManager.Instance.Player.MatchBoardData.ObstaclesData.ContainsKey(ai) &&

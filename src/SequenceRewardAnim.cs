@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using App42.DataAccess;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;

@@ -37,7 +37,7 @@ public class StartLevelAnim : MonoBehaviour
 
         // With state None or OutroNeeded, the banner waits for the intro/outro event, so the two
         // never play at once.
-        if (Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.None ||
+        if (Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.IntroNeeded ||
             Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.OutroNeeded)
         {
             EventManager.OnIntroOutroShowedEvent += OnIntroOutroShowed;

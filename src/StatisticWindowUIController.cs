@@ -1,10 +1,9 @@
-using Assets.Scripts.Match3;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-using GameData;
+using static GameData;
 
 /// <summary>
 /// Summary window shown after a match-three level. It animates the tallies, turns leftover moves

@@ -165,7 +165,7 @@ public class SuperMap : MonoBehaviour
 
         foreach (var pair in Singleton<GameManager>.Instance.Player.MatchBoardData.AreaData)
         {
-            if (pair.Value.BoardType != BoardType.Level && pair.Value.BoardType != BoardType.Battle)
+            if (pair.Value.BoardType != BoardType.Normal && pair.Value.BoardType != BoardType.Battle)
                 continue;
 
             BoardPos tl = pair.Value.BoundRectTL;

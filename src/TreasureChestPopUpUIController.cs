@@ -178,7 +178,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
 		_chestId = (int)e.Data["chestId"];
 		TreasureChestType tt = Singleton<GameManager>.Instance.Player.MatchBoardData.TreasureChestsData[_chestId].Type;
 		// Any chest type other than silver uses the gold key.
-		_itemType = (tt == TreasureChestType.TC_SILVER) ? GameData.ItemType.silver_treasure_chest_key : GameData.ItemType.gold_treasure_chest_key;
+		_itemType = (tt == TreasureChestType.TCT_ItemSilver) ? GameData.ItemType.silver_treasure_chest_key : GameData.ItemType.gold_treasure_chest_key;
 		_itemName = GameData.GetStringFromInventoryItem(_itemType);
 		_finalPos = new Vector3((float)e.Data["finalX"], (float)e.Data["finalY"], 0f);
 		_flipped = (bool)e.Data["flipped"];

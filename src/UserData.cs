@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GameData;
+using static GameData;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -666,7 +666,7 @@ public class UserData
     /// Completed trophies are ignored. Example: stored 3, param 4, target 5 gives 5, which
     /// completes the trophy.
     /// </summary>
-    public void OnTrophyEvent(ETrophyType tType, int param, bool commulative = true)
+    public void OnTrophyEvent(ETrophyType tType, int param, bool commulative = true, bool resetSingle = true)
     {
         if (TrophiesItems[tType].Completed)
             return;
@@ -713,7 +713,7 @@ public class UserData
         {
             // An IsSingle trophy that falls short drops back to 0, so its target must be reached
             // in one event.
-            if (td.IsSingle)
+            if (td.IsSingle && resetSingle)
             {
                 TrophiesItems[tType].Param = 0;
             }
@@ -754,7 +754,7 @@ public class UserData
 	public void ResetInventory()
 	{
 		InventoryItems.Clear();
-		for (ItemType it = ItemType.gold_nugget; it <= ItemType.Send_a_bad_zombie; it++)
+		for (ItemType it = ItemType.gold_nugget; it <= ItemType.RuneOfArcadia; it++)
 			InventoryItems[it] = 0;
 	}
 }

@@ -69,7 +69,7 @@ public class BadgeStatistic
    /// All four pairs must be complete, and the board must report everything cleared, before the
    /// badge holds. Empty totals of zero count as complete.
    /// </summary>
-   public void CheckBadge(MatchBoard matchBoard, bool global)
+   public void CheckBadge(MatchBoard matchBoard, bool global = false)
    {
       bool levelTiles = ClearedLevelTiles >= TotalLevelTiles;
       bool chests = TrasureChestsOpened >= TrasureChestsTotal;

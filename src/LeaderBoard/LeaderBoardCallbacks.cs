@@ -5,7 +5,6 @@ using UnityEngine;
 
 using com.shephertz.app42.paas.sdk.csharp;
 using com.shephertz.app42.paas.sdk.csharp.game;
-using com.shephertz.app42.paas.sdk.csharp.util;
 
 using LeaderBoard;
 

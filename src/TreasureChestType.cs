@@ -1,0 +1,5 @@
+public enum TreasureChestType
+{
+	TCT_ItemSilver,
+	TCT_ItemGold
+}
