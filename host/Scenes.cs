@@ -1,5 +1,10 @@
-// The scenes' root objects, built in code as the Unity scenes would hold them (one builder per scene name).
+// The scenes' root objects, built in code as the Unity scenes would hold them (one builder per scene name, registered
+// in UIConsts.SCENE_NAMES order, which is the build order). Every scene has a "Main Camera", a "UICamera" and a
+// "UICanvas" whose world units are screen pixels (its centre at the screen centre), and an EventSystem.
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -7,13 +12,117 @@ namespace Host
 	{
 		public static void RegisterAll()
 		{
-			Player.RegisterScene("StartGameScene", () => Build("StartGameScene"));
+			foreach (string name in UIConsts.SCENE_NAMES)
+			{
+				string scene = name;
+				Player.RegisterScene(scene, () => Build(scene));
+			}
 		}
 
 		static void Build(string scene)
 		{
 			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
 			camera.AddComponent<Camera>();
+			camera.AddComponent<UnityStandardAssets.ImageEffects.BlurOptimized>().enabled = false;
+			camera.transform.position = new Vector3(0, 0, -10);
+			var uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+			uiCamera.orthographicSize = Screen.height / 2f;
+			uiCamera.depth = 1;
+			uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, -10);
+			var canvas = Rect("UICanvas", null, new Vector3(Screen.width / 2f, Screen.height / 2f, 0));
+			canvas.sizeDelta = new Vector2(Screen.width, Screen.height);
+			var c = canvas.gameObject.AddComponent<Canvas>();
+			c.renderMode = RenderMode.ScreenSpaceCamera;
+			c.worldCamera = uiCamera;
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+
+			switch (scene)
+			{
+				case "StartGameScene": StartGameScene(); break;
+				case "MainMenu": MainMenu(camera.GetComponent<Camera>()); break;
+				case "GameBoardScene":
+				case "GameBoardChallengeScene":
+					new GameObject("SuperMapCamera") { tag = "SuperMapCamera" }.AddComponent<Camera>();
+					new GameObject("SuperMapCameraBig") { tag = "SuperMapCameraBig" }.AddComponent<Camera>();
+					Board(camera.GetComponent<Camera>());
+					break;
+				case "LevelsListScene": Rect("LevelsList", canvas, Vector3.zero).gameObject.AddComponent<LevelsListGUI>(); break;
+			}
+		}
+
+		/// <summary>
+		/// The GameManager object lives on through every scene, and with it what it holds: the prefabs cache and the
+		/// loader splash shown while a scene loads.
+		/// </summary>
+		static void StartGameScene()
+		{
+			var manager = new GameObject("GameManager");
+			manager.AddComponent<GameManager>();
+			var cache = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/MatchPrefabsCache"), manager.transform);
+			cache.name = "MatchPrefabsCache";
+			var loaderCanvas = Rect("LoaderCanvas", manager.transform, new Vector3(Screen.width / 2f, Screen.height / 2f, 0));
+			loaderCanvas.gameObject.AddComponent<Canvas>().sortingOrder = 100;
+			var loader = Rect("LoaderSplash", loaderCanvas, Vector3.zero).gameObject;
+			loader.SetActive(false);
+			var splash = loader.AddComponent<LoaderSplash>();
+			splash.m_CanvasGroup = loader.AddComponent<CanvasGroup>();
+			splash.m_UIBlocker = Rect("UIBlocker", loader.transform, Vector3.zero).gameObject.AddComponent<Image>();
+			splash.m_Image = Rect("Spinner", loader.transform, Vector3.zero).gameObject.AddComponent<Image>();
+			loader.SetActive(true);
+		}
+
+		/// <summary>
+		/// The castle (RestoreScript, with no upgrade art) on the weather background "MainMenuFon".
+		/// </summary>
+		static void MainMenu(Camera camera)
+		{
+			camera.orthographicSize = 5.4f;
+			var fon = new GameObject("MainMenuFon");
+			var weather = fon.AddComponent<WeatherController>();
+			weather.NormalSounds = new List<string>();
+			weather.FogSounds = new List<string>();
+			weather.RainSounds = new List<string>();
+			weather.HeavyRainSounds = new List<string>();
+			weather.Lightnings = new List<GameObject>();
+			weather.NormalObjects = Child("NormalObjects", fon);
+			weather.FogObjects = Child("FogObjects", fon);
+			weather.RainObjects = Child("RainObjects", fon);
+			weather.HeavyRainObjects = Child("HeavyRainObjects", fon);
+			weather.DefaultObjects = Child("DefaultObjects", fon);
+			new GameObject("Restore").AddComponent<RestoreScript>();
+		}
+
+		/// <summary>
+		/// The match-3 board: MatchManager (tagged, as MiniMap and SuperMap look it up) with its map loader, board and
+		/// background objects, on the camera that BoardCameraScaler fits to the board.
+		/// </summary>
+		static void Board(Camera camera)
+		{
+			camera.gameObject.AddComponent<BoardCameraScaler>();
+			var manager = new GameObject("MatchManager") { tag = "MatchManager" };
+			manager.SetActive(false);
+			var mm = manager.AddComponent<MatchManager>();
+			var board = Child("Board", manager);
+			mm.Map = board.AddComponent<MapLoader>();
+			mm.BoardGameObject = board;
+			mm.BoardBackgroundObject = new GameObject("BoardBackground");
+			mm.Camera = camera;
+			manager.SetActive(true);
+		}
+
+		static GameObject Child(string name, GameObject parent)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		static RectTransform Rect(string name, Transform parent, Vector3 localPosition)
+		{
+			var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+			rect.SetParent(parent, false);
+			rect.localPosition = localPosition;
+			return rect;
 		}
 	}
 }

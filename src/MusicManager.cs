@@ -10,7 +10,6 @@ public static class MusicManager
 	private static GameObject _holder;
 	private static AudioSource _music;
 	private static List<AudioSource> _sounds = new List<AudioSource>();
-	private static Dictionary<string, AudioClip> _clips = new Dictionary<string, AudioClip>();
 
 	private static UserData User { get { return Singleton<GameManager>.Instance.Settings.User; } }
 
@@ -32,13 +31,7 @@ public static class MusicManager
 
 	public static AudioClip getSoundClip(string name)
 	{
-		AudioClip clip;
-		if (!_clips.TryGetValue(name, out clip))
-		{
-			clip = Resources.Load<AudioClip>("Sounds/" + name);
-			_clips[name] = clip;
-		}
-		return clip;
+		return Resources.Load<AudioClip>("Sounds/" + name);
 	}
 
 	public static AudioClip GetSound(string name)

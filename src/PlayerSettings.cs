@@ -25,9 +25,9 @@ public class PlayerSettings
 	public DictLevelsInfo LevelsInfo;
 	public Vector2 UserSelectionNorm;
 
-	public static string SaveFolder
+	private static string SaveFolder
 	{
-		get { return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/SilverTale"; }
+		get { return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/SilverTale"; }
 	}
 
 	public PlayerSettings()

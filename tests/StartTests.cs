@@ -1,0 +1,233 @@
+using System;
+using System.IO;
+using System.Linq;
+using Match3;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The start through the game's own classes: profiles saved where ZStat reads them (ApplicationData/SilverTale,
+/// pointed at a fresh folder through XDG_CONFIG_HOME), the boot into the main menu asking for a profile, GameFlow's
+/// forms, tutorials, sounds and texts.
+/// </summary>
+public class StartTests : IDisposable
+{
+	readonly string _config;
+
+	public StartTests()
+	{
+		_config = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid());
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _config);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_config, "unity"));
+		Host.Scenes.RegisterAll();
+		SceneManager.LoadScene(0);
+		Run(1f);
+	}
+
+	public void Dispose()
+	{
+		if (Directory.Exists(_config))
+			Directory.Delete(_config, true);
+	}
+
+	static GameManager Manager { get { return Singleton<GameManager>.Instance; } }
+
+	static void Run(float seconds)
+	{
+		for (float t = 0; t < seconds; t += 1 / 30f) Player.Frame(1 / 30f);
+	}
+
+	static void Click(GameObject form, string path)
+	{
+		PointerInput.Click(form.transform.Find(path).gameObject);
+		Run(1f);
+	}
+
+	static bool Shown(UIConsts.FORM_ID id)
+	{
+		GameObject form = Manager.GameFlow.GetFormFromID(id);
+		return form != null && form.activeInHierarchy;
+	}
+
+	static void Open(UIConsts.FORM_ID id, params object[] data)
+	{
+		EventData e = new EventData("OnOpenFormNeededEvent");
+		e.Data["form"] = id;
+		for (int i = 0; i < data.Length; i += 2) e.Data[(string)data[i]] = data[i + 1];
+		Manager.EventManager.CallOnOpenFormNeededEvent(e);
+	}
+
+	static void ToMainMenuAs(string name)
+	{
+		Manager.Settings = new PlayerSettings();
+		Manager.Settings.AddUser(name);
+		Manager.Settings.ChangeUser(name);
+		Manager.GameFlow.TransitToScene(UIConsts.SCENE_ID.MAINMENU);
+		Run(1f);
+	}
+
+	[Fact]
+	public void WithNoProfileTheMainMenuAsksForOneAndTheNewProfileIsFoundAgain()
+	{
+		Manager.Settings = new PlayerSettings();
+		Assert.Equal(new[] { PlayerSettings.DEFAULT_USER }, Manager.Settings.Users.Keys.ToArray());
+
+		Manager.GameFlow.TransitToScene(UIConsts.SCENE_ID.MAINMENU);
+		Run(2f);
+		Assert.Equal(UIConsts.FORM_ID.NEW_USER_WINDOW, GameFlow.CurrentActiveWindowId);
+		GameObject newUser = Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.NEW_USER_WINDOW);
+		Assert.False(newUser.transform.Find("NewUserButtonCancel").gameObject.activeSelf);
+		newUser.transform.Find("NewUserWindowFon/InputField").GetComponent<InputField>().text = "Ann";
+		Click(newUser, "NewUserButtonOkForce");
+		Click(Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.RELAXED_MODE), "RelaxedButtonYes");
+
+		Assert.Equal("Ann", Manager.Player.Name);
+		Assert.Same(Manager.Settings.User, Manager.Player);
+		Assert.True(Manager.Player.RelaxedMode);
+		Assert.False(Manager.GameFlow.IsSomeWindow());
+		Assert.Equal(UIConsts.STOP_POSITION, Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.RESTORE_MAIN_MENU).GetComponent<RectTransform>().anchoredPosition3D);
+		Assert.Equal(new[] { "Ann" }, new PlayerSettings().Users.Keys.ToArray());
+	}
+
+	[Fact]
+	public void SettingsComeBackFromTheSaveFileThatZStatUploads()
+	{
+		PlayerSettings settings = new PlayerSettings();
+		settings.AddUser("Ann");
+		settings.ChangeUser("Ann");
+		settings.User.AddItem(GameData.ItemType.diamond, 3);
+		settings.UserSelectionNorm = new Vector2(6, 0.5f);
+		settings.LevelsInfo[2] = new MatchLevelInfo { RocksCount = 7, Scores = new ScoresData(3000) };
+		settings.Save(true);
+
+		Assert.True(File.Exists(Path.Combine(_config, "SilverTale", "save.die")));
+		PlayerSettings loaded = new PlayerSettings();
+		Assert.Equal("Ann", loaded.User.Name);
+		Assert.Equal(new[] { PlayerSettings.DEFAULT_USER, "Ann" }, loaded.Users.Keys.ToArray());
+		Assert.Equal(3, loaded.User.GetItemsCount(GameData.ItemType.diamond));
+		Assert.Equal(settings.User.TrophiesItems.Count, loaded.User.TrophiesItems.Count);
+		Assert.Equal(new Vector2(6, 0.5f), loaded.UserSelectionNorm);
+		Assert.Equal(3000, loaded.LevelsInfo[2].Scores.StarPointsNeeded[2]);
+	}
+
+	[Fact]
+	public void RemovingTheCurrentProfileSwitchesToAnotherAndRemovingTheLastLeavesDefault()
+	{
+		PlayerSettings settings = new PlayerSettings();
+		settings.AddUser("Ann");
+		settings.AddUser("Bob");
+		settings.ChangeUser("Ann");
+		settings.RemoveUser(PlayerSettings.DEFAULT_USER);
+
+		settings.RemoveUser("Ann");
+		Assert.Equal("Bob", settings.User.Name);
+		Assert.Equal("Bob", new PlayerSettings().User.Name);
+
+		settings.RemoveUser("Bob");
+		Assert.Equal(PlayerSettings.DEFAULT_USER, settings.User.Name);
+		Assert.Equal(new[] { PlayerSettings.DEFAULT_USER }, new PlayerSettings().Users.Keys.ToArray());
+	}
+
+	[Fact]
+	public void UserSelectionSwitchesTheProfileOnClose()
+	{
+		ToMainMenuAs("Ann");
+		Manager.Settings.AddUser("Bob");
+
+		Open(UIConsts.FORM_ID.USER_SELECTION_WINDOW);
+		Run(1f);
+		GameObject selection = Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.USER_SELECTION_WINDOW);
+		Assert.Equal("Bob", selection.transform.Find("Item_0/Text").GetComponent<Text>().text);
+		Click(selection, "Item_0");
+		Click(selection, "ButtonClose");
+
+		Assert.Equal("Bob", Manager.Player.Name);
+		Assert.Equal("Bob", new PlayerSettings().User.Name);
+	}
+
+	[Fact]
+	public void AFormAskedForWhileTheSceneLoadsOpensOnceItsFormsHaveStarted()
+	{
+		ToMainMenuAs("Ann");
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> ask = (scene, mode) => Open(UIConsts.FORM_ID.TROPHIES_WINDOW);
+		SceneManager.sceneLoaded += ask;
+		try
+		{
+			Manager.GameFlow.TransitToScene(UIConsts.SCENE_ID.MAINMENU);
+			Run(1f);
+		}
+		finally
+		{
+			SceneManager.sceneLoaded -= ask;
+		}
+
+		Assert.True(Shown(UIConsts.FORM_ID.TROPHIES_WINDOW));
+		Assert.Equal(UIConsts.FORM_ID.TROPHIES_WINDOW, GameFlow.CurrentActiveWindowId);
+		Assert.True(Manager.GameFlow.IsSomeWindow());
+	}
+
+	[Fact]
+	public void AFormTheSceneDoesNotHoldIsMadeWhenOpenedAndGoesWhenHidden()
+	{
+		ToMainMenuAs("Ann");
+		Manager.GameFlow.TransitToScene(UIConsts.SCENE_ID.TEMP_SCENE);
+		Run(1f);
+		Assert.Null(Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.CONFIRM_WINDOW));
+
+		Open(UIConsts.FORM_ID.CONFIRM_WINDOW, "type", "confirm_restart", "parameter", "");
+		Run(1f);
+		GameObject confirm = Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.CONFIRM_WINDOW);
+		Assert.True(confirm.GetComponent<ConfirmWindowUIController>().Dynamic);
+		Click(confirm, "ButtonNo");
+
+		Assert.True(confirm == null);
+		Assert.Equal(UIConsts.SCENE_ID.TEMP_SCENE, Manager.GameFlow.GetCurrentScene());
+	}
+
+	[Fact]
+	public void ATutorialShowsOnceAndNotWhenTutorialsAreOff()
+	{
+		ToMainMenuAs("Ann");
+
+		Manager.ShowTutorialDelayed("1", 0.5f);
+		Run(1f);
+		Assert.True(Shown(UIConsts.FORM_ID.TUTOR));
+		Assert.True(Manager.Player.IsTutorialShowed("1"));
+		Manager.HideTutorial(string.Empty);
+		Run(1f);
+		Assert.False(Shown(UIConsts.FORM_ID.TUTOR));
+
+		Manager.ShowTutorial("1");
+		Manager.Settings.SetTutorials(false);
+		Manager.ShowTutorial("2");
+		Run(1f);
+		Assert.False(Shown(UIConsts.FORM_ID.TUTOR));
+		Assert.False(Manager.Player.IsTutorialShowed("2"));
+	}
+
+	[Fact]
+	public void ASingleSoundDoesNotRestartAndALevelTrackIsNeverTheLastOne()
+	{
+		MusicManager.playSingleSound("crate_destroy");
+		MusicManager.playSingleSound("crate_destroy");
+		AudioClip clip = MusicManager.getSoundClip("crate_destroy");
+		Assert.Single(GameObject.Find("MusicManager").GetComponents<AudioSource>(), s => s.isPlaying && s.clip == clip);
+
+		for (int i = 0; i < 20; i++)
+		{
+			string last = Manager.Player.LastMatch3Track;
+			MusicManager.PlayMatch3Tracks();
+			Assert.NotEqual(last, Manager.Player.LastMatch3Track);
+		}
+	}
+
+	[Fact]
+	public void TextsComeFromTheTableAndAnUnknownKeyIsItself()
+	{
+		Assert.Equal("Yes", Localer.GetText("yes"));
+		Assert.Equal("no_such_key", Localer.GetText("no_such_key"));
+	}
+}
