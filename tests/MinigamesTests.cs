@@ -24,6 +24,7 @@ public class MinigamesTests : IDisposable
 
 	public MinigamesTests()
 	{
+		TestSetup.EnsureGameManager();
 		_camera = new GameObject("UICamera");
 		var cam = _camera.AddComponent<Camera>();
 		cam.orthographicSize = Screen.height / 2f;

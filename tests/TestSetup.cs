@@ -14,4 +14,12 @@ static class TestSetup
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(dir, "config"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(dir, "data"));
 	}
+
+	/// <summary>The object that owns everything, as StartGameScene holds it, for tests that need no scene.</summary>
+	internal static GameManager EnsureGameManager()
+	{
+		if (Singleton<GameManager>.Instance == null)
+			new UnityEngine.GameObject("GameManager").AddComponent<GameManager>();
+		return Singleton<GameManager>.Instance;
+	}
 }
