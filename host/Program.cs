@@ -58,6 +58,9 @@ namespace Host
 					break;
 				case "type":
 					var sp = arg.Split(new[] { ' ' }, 2);
+					// on a Scrollbar: drags its handle to that value (0..1)
+					var bar = Require(sp[0]).GetComponent<Scrollbar>();
+					if (bar != null) { bar.value = float.Parse(sp[1], System.Globalization.CultureInfo.InvariantCulture); Player.Frame(FrameTime); break; }
 					var field = Require(sp[0]).GetComponent<InputField>();
 					field.text = sp.Length > 1 ? sp[1] : "";
 					field.onEndEdit.Invoke(field.text);
@@ -65,8 +68,29 @@ namespace Host
 					break;
 				case "show": Console.Write(Show(arg.Length == 0 ? null : Require(arg))); break;
 				case "quit": Application.Quit(); break;
+				// a developer's scene that no game path loads (TestMinigamesScene), opened as from the editor
+				case "scene": UnityEngine.SceneManagement.SceneManager.LoadScene(arg); Player.Frame(FrameTime); break;
+				// a form that no game path opens (the Facebook windows), opened as from the editor: open <FORM_ID> [key=value ...]
+				case "open": Open(arg.Split(' ')); Player.Frame(FrameTime); break;
+				// the Facebook SDK's example menus (their scenes): presses one of their buttons, then runs their OnGUI
+				case "gui":
+					foreach (var menu in UnityEngine.Object.FindObjectsOfType<Facebook.Unity.Example.MenuBase>()) { menu.Press(arg); menu.DrawGui(); }
+					Player.Frame(FrameTime);
+					break;
 				default: throw new ArgumentException("unknown command " + cmd);
 			}
+		}
+
+		static void Open(string[] args)
+		{
+			var e = new EventData("OnOpenFormNeededEvent");
+			e.Data["form"] = Enum.Parse(typeof(UIConsts.FORM_ID), args[0]);
+			foreach (var pair in args.Skip(1).Select(a => a.Split(new[] { '=' }, 2)))
+			{
+				int number;
+				e.Data[pair[0]] = int.TryParse(pair[1], out number) ? (object)number : pair[1];
+			}
+			Singleton<GameManager>.Instance.EventManager.CallOnOpenFormNeededEvent(e);
 		}
 
 		static void Pointer(string cmd, string arg)
@@ -75,20 +99,15 @@ namespace Host
 			GameObject go = null;
 			Vector2 pos;
 			float x, y;
-			if (sp.Length == 2 && float.TryParse(sp[0], out x) && float.TryParse(sp[1], out y)) pos = new Vector2(x, y);
+			if (sp.Length == 2 && float.TryParse(sp[0], out x) && float.TryParse(sp[1], out y)) go = PointerInput.Hit(pos = new Vector2(x, y));
 			else
 			{
 				go = Require(arg);
 				pos = go.transform is RectTransform || Camera.main == null ? (Vector2)go.transform.position : (Vector2)Camera.main.WorldToScreenPoint(go.transform.position);
 			}
-			Input.mousePosition = pos;
-			if (cmd != "move") Input.SetMouseButton(0, cmd == "down");
-			if (go != null)
-			{
-				if (cmd == "down") PointerInput.Down(go, pos);
-				else if (cmd == "move") PointerInput.Move(go, pos);
-				else PointerInput.Up(go, pos);
-			}
+			if (cmd == "down") PointerInput.Down(go, pos);
+			else if (cmd == "move") PointerInput.Move(go, pos);
+			else PointerInput.Up(go, pos);
 			Player.Frame(FrameTime);
 		}
 
@@ -104,7 +123,10 @@ namespace Host
 				var t = r.Find(nameOrPath.Substring(first.Length + 1));
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
-			return GameObject.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == nameOrPath);
+			// "name@n": the n-th active object of that name (0 the first), as in a list of clones
+			int n = 0, k = nameOrPath.LastIndexOf('@');
+			if (k > 0 && int.TryParse(nameOrPath.Substring(k + 1), out n)) nameOrPath = nameOrPath.Substring(0, k);
+			return GameObject.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == nameOrPath).Skip(n).FirstOrDefault();
 		}
 
 		static GameObject Require(string nameOrPath)
@@ -129,8 +151,14 @@ namespace Host
 			var types = t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
 			sb.Append(new string(' ', depth * 2)).Append(t.name);
 			if (types.Any()) sb.Append(" [").Append(string.Join(", ", types)).Append("]");
-			var text = t.GetComponent<Text>();
-			if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append("\"");
+			var label = t.GetComponent<Text>();
+			var input = t.GetComponent<InputField>();
+			var text = label != null ? label.text : input != null ? input.text : null;
+			if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append("\"");
+			var toggle = t.GetComponent<Toggle>();
+			if (toggle != null) sb.Append(toggle.isOn ? " (on)" : " (off)");
+			var scrollbar = t.GetComponent<Scrollbar>();
+			if (scrollbar != null) sb.Append(" (").Append(scrollbar.value.ToString(System.Globalization.CultureInfo.InvariantCulture)).Append(")");
 			sb.AppendLine();
 			foreach (Transform c in t) Show(c, depth + 1, sb);
 		}

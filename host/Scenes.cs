@@ -17,6 +17,12 @@ namespace Host
 				string scene = name;
 				Player.RegisterScene(scene, () => Build(scene));
 			}
+			// The Facebook SDK's example scenes, each holding its menu (internal to the game's assembly).
+			foreach (string menu in new[] { "AccessTokenMenu", "AppEvents", "AppLinks" })
+			{
+				System.Type type = typeof(GameManager).Assembly.GetType("Facebook.Unity.Example." + menu);
+				Player.RegisterScene(menu, () => new GameObject(menu).AddComponent(type));
+			}
 		}
 
 		static void Build(string scene)
@@ -46,7 +52,11 @@ namespace Host
 					new GameObject("SuperMapCameraBig") { tag = "SuperMapCameraBig" }.AddComponent<Camera>();
 					Board(camera.GetComponent<Camera>());
 					break;
-				case "LevelsListScene": Rect("LevelsList", canvas, Vector3.zero).gameObject.AddComponent<LevelsListGUI>(); break;
+				case "LevelsListScene":
+					Rect("LevelsList", canvas, Vector3.zero).gameObject.AddComponent<LevelsListGUI>();
+					ChallengeLevels(canvas);
+					break;
+				case "MapScene": ChallengeLevels(canvas); break;
 			}
 		}
 
@@ -72,7 +82,9 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The castle (RestoreScript, with no upgrade art) on the weather background "MainMenuFon".
+		/// The castle (RestoreScript: an old and a new part "u_<upgrade>_s|f" per upgrade, their art missing) and the
+		/// restored castle that replaces it once every upgrade is bought (RestoreScript.IsFinal), on the weather
+		/// background "MainMenuFon".
 		/// </summary>
 		static void MainMenu(Camera camera)
 		{
@@ -83,13 +95,29 @@ namespace Host
 			weather.FogSounds = new List<string>();
 			weather.RainSounds = new List<string>();
 			weather.HeavyRainSounds = new List<string>();
-			weather.Lightnings = new List<GameObject>();
 			weather.NormalObjects = Child("NormalObjects", fon);
 			weather.FogObjects = Child("FogObjects", fon);
 			weather.RainObjects = Child("RainObjects", fon);
 			weather.HeavyRainObjects = Child("HeavyRainObjects", fon);
 			weather.DefaultObjects = Child("DefaultObjects", fon);
-			new GameObject("Restore").AddComponent<RestoreScript>();
+			// the heavy rain's lightning, flashed by WeatherController (it picks among the list, so one at least)
+			weather.Lightnings = new List<GameObject> { Child("Lightning", weather.HeavyRainObjects) };
+			weather.Lightnings[0].SetActive(false);
+			var restore = new GameObject("Restore").AddComponent<RestoreScript>();
+			var effect = Resources.Load<GameObject>("Prefabs/Effects/RestoreUpgradeEffect");
+			restore.PreviewUpgradeEffectPrefab = effect;
+			restore.RestoreUpgradeEffectPrefabs = new List<GameObject> { effect };
+			restore.RestoreNightToDayPrefab = Resources.Load<GameObject>("Prefabs/Effects/RestoreNightToDay");
+			foreach (string upgrade in Singleton<GameManager>.Instance.GameData.UpgradesList)
+				foreach (string state in new[] { "_s", "_f" })
+				{
+					var part = Child("u_" + upgrade + state, restore.gameObject);
+					part.AddComponent<SpriteRenderer>();
+					restore.TempUpgrades.Add(part);
+				}
+			var restored = new GameObject("RestoreFinal").AddComponent<RestoreScript>();
+			restored.IsFinal = true;
+			restored.Masks.Add(Child("RestoredCastle", restored.gameObject));
 		}
 
 		/// <summary>
@@ -108,6 +136,21 @@ namespace Host
 			mm.BoardBackgroundObject = new GameObject("BoardBackground");
 			mm.Camera = camera;
 			manager.SetActive(true);
+		}
+
+		/// <summary>
+		/// The challenge levels (those whose map has leveltype "challenge"), one button each, pressed through
+		/// ChallengeLevelsSelector.OnLevelPressed(level).
+		/// </summary>
+		static void ChallengeLevels(RectTransform canvas)
+		{
+			var selector = Rect("ChallengeLevels", canvas, new Vector3(0, -300, 0)).gameObject.AddComponent<ChallengeLevelsSelector>();
+			foreach (int level in new[] { 66, 67 })
+			{
+				var button = Rect("ChallengeLevel_" + level, selector.transform, new Vector3((level - 66.5f) * 100, 0, 0)).gameObject.AddComponent<Button>();
+				button.onClick.AddListener(() => selector.OnLevelPressed(level));
+				Rect("Text", button.transform, Vector3.zero).gameObject.AddComponent<Text>().text = "Challenge " + level;
+			}
 		}
 
 		static GameObject Child(string name, GameObject parent)

@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Only runs queued actions each frame; it has no other board rules.
+/// Rules of a challenge board: the map's "fewestmoves" is the target, and every matching swap
+/// counts as a move used.
 /// </summary>
 public class ChallengeLevelStrategy : IBoardStrategy
 {
@@ -19,11 +20,15 @@ public class ChallengeLevelStrategy : IBoardStrategy
 	
 	public void OnInit(MatchBoard board)
     {
+		board.MatchBoardData.FewestMoves = board.MapData.GetPropertyAsInt("fewestmoves");
     }
 
 	public void OnMatch(MatchBoard board, RefreshType type, BoardPos lastCell, List<Cell> aDellCell)
 	{
-		
+		if (type == RefreshType.RT_Humman && !board.MatchHandled)
+		{
+			board.MatchBoardData.MovesUsed++;
+		}
 	}
 	
 	public void Update(MatchBoard board, float dt)

@@ -4,7 +4,7 @@ public class ChallengeLevelsSelector : MonoBehaviour
 {
 	public void OnLevelPressed(int iLevel)
 	{
-        // iLevel is ignored; every button opens the same challenge scene.
+        Singleton<GameManager>.Instance.Player.CurrentLevelNumber = iLevel;
         Singleton<GameManager>.Instance.GameFlow.TransitToScene(UIConsts.SCENE_ID.MATCH3_CHALLANGE);
 	}
 }

@@ -188,7 +188,7 @@ public class DailyRewardsSlot : MonoBehaviour
                 // fallback, so the list is never empty when indexed.
                 foreach (var iPowerUp in GameManager.Instance.Settings.User.PowerUpsState)
                 {
-                    if (iPowerUp.Value > -1 )
+                    if (iPowerUp.Value > -1 && iPowerUp.Key != GameData.PowerUpType.None)
                     {
                         temp.Add(iPowerUp.Key);
                     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using com.shephertz.app42.paas.sdk.csharp.game;
 using Facebook.Unity;
 using LeaderBoard;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The player's Facebook side: sign-in, the friends list with the friends' level scores, invites
@@ -16,6 +17,28 @@ public class FacebookManager
 	public FacebookManager()
 	{
 		FB.Init();
+		SceneManager.sceneLoaded += OnSceneLoaded;
+		EventManager.OnSceneLoadEvent += OnSceneLoad;
+	}
+
+	/// <summary>
+	/// The friends' scores on the level the match-3 scene plays, for its leaderboard.
+	/// </summary>
+	private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+	{
+		if (IsLoggedIn() && scene.name == UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.MATCH3])
+			LeaderboardManager.getLeaderboardPositionByGroup(Singleton<GameManager>.Instance.Player.CurrentLevelNumber);
+	}
+
+	/// <summary>
+	/// Leaving a won level, once its results have counted every bonus: its best score goes online.
+	/// </summary>
+	private void OnSceneLoad(EventData e)
+	{
+		GameManager manager = Singleton<GameManager>.Instance;
+		UserData player = manager.Player;
+		if (IsLoggedIn() && player.LastLevelWinTrigger && manager.GameFlow.GetCurrentScene() == UIConsts.SCENE_ID.MATCH3)
+			LeaderboardManager.CommitUserScore(player.CurrentLevelNumber, player.LevelsStates[player.CurrentLevelNumber].MaxPoints);
 	}
 
 	public bool IsLoggedIn()
@@ -36,7 +59,7 @@ public class FacebookManager
 
 	/// <summary>
 	/// Reports "OK" or "Fail" through OnFacebookLoginClosed; a sign-in also connects the
-	/// leaderboards (once) and reads the friends.
+	/// leaderboards (once a run) and reads the friends.
 	/// </summary>
 	private void OnLogin(ILoginResult result)
 	{

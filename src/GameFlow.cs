@@ -144,7 +144,10 @@ public class GameFlow
 		}
 		BaseUIController controller = (BaseUIController)go.GetComponent(CLASS_NAMES[(int)id]);
 		if (controller.OpenForm(e))
+		{
+			go.SetActive(true);
 			controller.Show();
+		}
 	}
 
 	public GameObject GetFormFromID(FORM_ID id)

@@ -34,7 +34,6 @@ public class GameManager : Singleton<GameManager>
 		base.Awake();
 		if (Instance != this)
 		{
-			gameObject.SetActive(false);
 			Destroy(gameObject);
 			return;
 		}
@@ -59,17 +58,49 @@ public class GameManager : Singleton<GameManager>
 	}
 
 	/// <summary>
-	/// With no profile yet, the main menu asks for one first.
+	/// Closing the game asks first through the exit window; once that allows it, the profiles are saved.
+	/// </summary>
+	void OnApplicationQuit()
+	{
+		if (!allowQuit)
+		{
+			Application.CancelQuit();
+			EventData e = new EventData("OnOpenFormNeededEvent");
+			e.Data["form"] = UIConsts.FORM_ID.EXIT_GAME_WINDOW;
+			EventManager.CallOnOpenFormNeededEvent(e);
+			return;
+		}
+		Settings.Save(true);
+	}
+
+	/// <summary>
+	/// The main menu plays the profile's next level; with no profile yet, it asks for one first.
 	/// </summary>
 	private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 	{
+		EventManager.OnHideWindowEvent -= OnFirstProfileMade;
+		if (scene.name == UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.MAINMENU])
+			Player.CurrentLevelNumber = Player.GetNextLevelToPlay();
 		if (scene.name == UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.MAINMENU] && Player.Name == PlayerSettings.DEFAULT_USER)
 		{
 			EventData e = new EventData("OnOpenFormNeededEvent");
 			e.Data["form"] = UIConsts.FORM_ID.NEW_USER_WINDOW;
 			e.Data["isforce"] = true;
 			EventManager.CallOnOpenFormNeededEvent(e);
+			EventManager.OnHideWindowEvent += OnFirstProfileMade;
 		}
+	}
+
+	/// <summary>
+	/// The main menu's forms were made before there was a profile (the daily rewards take the login day of the
+	/// profile current then): once the new profile is made and its mode chosen, the main menu loads again for it.
+	/// </summary>
+	private void OnFirstProfileMade(EventData e)
+	{
+		if (Player.Name == PlayerSettings.DEFAULT_USER)
+			return;
+		EventManager.OnHideWindowEvent -= OnFirstProfileMade;
+		GameFlow.TransitToScene(UIConsts.SCENE_ID.MAINMENU);
 	}
 
 	/// <summary>

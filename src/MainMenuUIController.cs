@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Main menu outside the levels: options, profiles, more games and exit. Like the other menus it
-/// is shown and hidden by moving between the UIConsts positions.
+/// Main menu outside the levels: options, profiles, more games, the slot machine and exit. Like the
+/// other menus it is shown and hidden by moving between the UIConsts positions.
 /// </summary>
 public class MainMenuUIController : BaseUIController
 {
@@ -35,6 +35,11 @@ public class MainMenuUIController : BaseUIController
 	void ButtonMoreGamesOnClick()
 	{
 		OpenOtherForm(UIConsts.FORM_ID.MORE_GAMES, null, null);
+	}
+
+	void ButtonSlotMachineOnClick()
+	{
+		OpenOtherForm(UIConsts.FORM_ID.SLOT_MACHINE, null, null);
 	}
 
 	void ButtonExitOnClick()

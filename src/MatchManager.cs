@@ -313,6 +313,11 @@ public class MatchManager : MonoBehaviour  {
         _gameBoard.AddBoardStrategy(new SecretCaveEntranceStrategy());
         _gameBoard.AddBoardStrategy(new BattleLevelStrategy());
         _gameBoard.AddBoardStrategy(new GemBlockerStrategy());
+        if (Singleton<GameManager>.Instance.GameFlow.GetCurrentScene() == UIConsts.SCENE_ID.MATCH3_CHALLANGE)
+        {
+            _gameBoard.AddBoardStrategy(new ChallengeLevelStrategy());
+            _gameBoard.AddBoardStrategy(new ChallengeDialogsStrategy());
+        }
         
         GameObject canvasAsGO = GameObject.Find("UICanvas");
 

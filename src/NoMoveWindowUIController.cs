@@ -9,6 +9,18 @@ public class NoMoveWindowUIController : BaseUIController
 {
   private GameObject _serverStatBtn;
 
+    protected override void Awake()
+    {
+        EventManager.OnStatisticSendOk += OnStatisticSendOk;
+        EventManager.OnStatisticSendFail += OnStatisticSendFail;
+    }
+
+    protected override void OnDestroy()
+    {
+        EventManager.OnStatisticSendOk -= OnStatisticSendOk;
+        EventManager.OnStatisticSendFail -= OnStatisticSendFail;
+    }
+
     public override bool OpenForm (EventData e)
     {
     	TryRescale ();

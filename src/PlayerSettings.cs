@@ -5,8 +5,8 @@ using Match3;
 using UnityEngine;
 
 /// <summary>
-/// The player profiles and the cached level info, saved as StandaloneSavedData in
-/// ApplicationData/SilverTale/save.die (the file ZStat uploads). User is the current profile; a
+/// The player profiles and the cached level info, saved as StandaloneSavedData in save.die under
+/// the application-data folder that ZStat uploads it from. User is the current profile; a
 /// first start has only the "default" one.
 /// </summary>
 public class PlayerSettings
@@ -45,6 +45,7 @@ public class PlayerSettings
 		LevelsInfo = data.LevelsInfo;
 		UserSelectionNorm = new Vector2(data.UserSelectionNormX, data.UserSelectionNormY);
 		User = Users[data.CurrentUser];
+		Screen.fullScreen = User.Fullscreen;
 	}
 
 	public void Save(bool force)
@@ -124,6 +125,7 @@ public class PlayerSettings
 	public void SetFullScreen(bool value)
 	{
 		User.Fullscreen = value;
+		Screen.fullScreen = value;
 	}
 
 	public void SetTutorials(bool value)

@@ -249,11 +249,8 @@ public class PowerUpStrategy : IBoardStrategy
                 _board.IsPowerupDragging = true;
                 _board.MouseState = new BoardMousePowerUpState(_board);
             }
-            // Run-without-click power-ups are queued by Use and then may be queued again below if
-            // CanRunBonus allows.
             if (powerUpData.RunWithoutClick)
             {
-                Use(powerUpData.Type);
                 PowerUpsBase powerUp = PowerUpsBase.Create(powerUpData.Type, BoardPos.Zero, _board);
 
                 if (powerUp != null && powerUp.CanRunBonus()) {

@@ -19,7 +19,7 @@ public class ReshuffleAnimationController : BaseUIController
     {
     }
 
-    private void Show()
+    public override void Show()
     {
         StartCoroutine(AnimateReshuffleText());
     }

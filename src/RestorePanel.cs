@@ -423,6 +423,7 @@ public class RestorePanel : MonoBehaviour
         {
             eventData.Data["final"] = true; // Param for animation flag
             ShowUISet("finley", false);
+            Singleton<GameManager>.Instance.Player.IntroOutroState = EIntroOutroState.OutroNeeded;
         }
         Singleton<GameManager>.Instance.EventManager.CallOnBuyUpgradeVariantEvent(eventData);
 

@@ -256,10 +256,7 @@ public class SecretCaveEntranceStrategy : IBoardStrategy
 										board.GetCamera().orthographicSize = savedCameraZoom;
 
 										board.MoveCameraToArea(data.LinkedAreaIndex, false, 1f);
-										// CellOnMouse is read when the tween finishes, not when
-										// the click happens, so a change during the 0.5 seconds
-										// stores a different cave.
-										_activeCaveIndex = board.CellOnMouse.AreaIndex;
+										_activeCaveIndex = data.Id;
 									});
 							_board.MoveCameraToPos(board.CellOnMouse.BoardPos);
 

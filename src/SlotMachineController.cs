@@ -321,10 +321,7 @@ public class SlotMachineController : MonoBehaviour {
                     StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_Gold, "2"));
                     break;
                 case 1:
-                    // Only this branch adds gold here; the other gold branches only show the
-                    // popup.
-                    GameManager.Instance.Player.AddGoldGlobal(50, false);
-                    StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_Gold, "food 50"));
+                    StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_Gold, "50"));
                     break;
                 case 2:
                     StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_CraftItem, "SilverKey"));
@@ -392,7 +389,7 @@ public class SlotMachineController : MonoBehaviour {
         foreach (GameData.PowerUpType powerUp in Enum.GetValues(typeof(GameData.PowerUpType)))
         {
             print("powerupstate=" + GameManager.Instance.Settings.User.PowerUpsState[powerUp]);
-            if (GameManager.Instance.Settings.User.PowerUpsState[powerUp] > -1) powerUpsList.Add(powerUp);
+            if (GameManager.Instance.Settings.User.PowerUpsState[powerUp] > -1 && powerUp != GameData.PowerUpType.None) powerUpsList.Add(powerUp);
         }
         // Falls back to Bomb when no power-up state is above -1, so a reward is always granted.
         if (powerUpsList.Count == 0) powerUpsList.Add(GameData.PowerUpType.Bomb);

@@ -193,7 +193,7 @@ public class StatisticStrategy : IBoardStrategy
         if (!Singleton<GameManager>.Instance.GameFlow.IsSomeWindow() && !_board.MatchBoardData.FlyingItemToInventory)
         {
             EventData edata = new EventData("OnOpenFormNeededEvent");
-            edata.Data["form"] = UIConsts.FORM_ID.STATISTIC_WINDOW;
+            edata.Data["form"] = Singleton<GameManager>.Instance.GameFlow.GetCurrentScene() == UIConsts.SCENE_ID.MATCH3_CHALLANGE ? UIConsts.FORM_ID.CHALLENGE_STATISTIC_WINDOW : UIConsts.FORM_ID.STATISTIC_WINDOW;
             edata.Data["giveMoveBonus"] = true;
             Singleton<GameManager>.Instance.EventManager.CallOnOpenFormNeededEvent(edata);
 

@@ -71,6 +71,9 @@ public class TutorUIController : BaseUIController
 		EventData e = new EventData("OnTutorialWindowClosedEvent");
 		e.Data["id"] = _id;
 		Singleton<GameManager>.Instance.EventManager.CallOnTutorialWindowClosedEvent(e);
+		// The obstacle that opened tutorial 55 goes on to its puzzle once it is read.
+		if (_id == "55")
+			Singleton<GameManager>.Instance.EventManager.CallOnPlayObstacleUnlockAnimEvent(new EventData("OnPlayObstacleUnlockAnimEvent"));
 	}
 
 	private void OnTutorialCloseNeeded(EventData e)

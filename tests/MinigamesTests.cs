@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 /// Each board from MatchPrefabsCache.Minigames, opened as MinigameWindow opens it (under a parent that receives
 /// OnWinMinigame and DisableUI), played with pointer events under a "UICamera" whose world units are screen pixels.
 /// </summary>
-public class MinigamesTests : IDisposable
+public class MinigamesTests : GameTest
 {
 	public class WinReceiver : MonoBehaviour
 	{
@@ -24,7 +24,7 @@ public class MinigamesTests : IDisposable
 
 	public MinigamesTests()
 	{
-		TestSetup.EnsureGameManager();
+		EnsureGameManager();
 		_camera = new GameObject("UICamera");
 		var cam = _camera.AddComponent<Camera>();
 		cam.orthographicSize = Screen.height / 2f;
@@ -33,17 +33,6 @@ public class MinigamesTests : IDisposable
 		_window.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 		_receiver = _window.AddComponent<WinReceiver>();
 		Input.mousePosition = Vector3.zero;
-	}
-
-	public void Dispose()
-	{
-		Object.DestroyImmediate(_window);
-		Object.DestroyImmediate(_camera);
-	}
-
-	static void Run(float seconds)
-	{
-		for (float t = 0; t < seconds; t += 1 / 30f) Player.Frame(1 / 30f);
 	}
 
 	T Open<T>(EMinigameType type) where T : MinigameBase
@@ -241,5 +230,54 @@ public class MinigamesTests : IDisposable
 		Drag(Knot(0), Knot(2), Knot(1), Knot(3), Knot(4));
 		Assert.Equal(0, _receiver.Wins);
 		Assert.All(_board.GetComponentsInChildren<SpellcastingKnot>(), k => Assert.False(k.Checked));
+	}
+
+	// MinigameWindow as an obstacle opens it (MINIGAME_WINDOW {type, obstacleId}).
+	MinigameWindow Window(EMinigameType type)
+	{
+		GameManager manager = EnsureGameManager();
+		if (manager.PrefabsCache == null)
+			manager.PrefabsCache = Resources.Load<GameObject>("Prefabs/MatchPrefabsCache").GetComponent<MatchPrefabsCache>();
+		var window = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/minigame_window"), _window.transform, false).GetComponent<MinigameWindow>();
+		var e = new EventData("OnOpenFormNeededEvent");
+		e.Data["type"] = type;
+		e.Data["obstacleId"] = 7;
+		window.OpenForm(e);
+		window.Show();
+		Run(1f);
+		_board = window.GetComponentInChildren<MinigameBase>();
+		return window;
+	}
+
+	[Fact]
+	public void ASolvedPuzzleIsRecordedForItsLevelPaysANuggetAndCloses()
+	{
+		UserData player = EnsureGameManager().Player;
+		player.CurrentLevelNumber = 5;
+		int nuggets = player.GetItemsCount(GameData.ItemType.gold_nugget);
+		MinigameWindow window = Window(EMinigameType.Difference);
+		foreach (var item in new[] { "Picture_0/Item_0", "Picture_1/Item_1", "Picture_0/Item_2" }) Click(Child(item));
+		Run(3f);
+		Assert.Contains("Difference_0_5", player.MinigamesCompleted);
+		Assert.Equal(nuggets + Consts.GOLD_NUGGETS_PER_MINIGAME, player.GetItemsCount(GameData.ItemType.gold_nugget));
+		Assert.False(window.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ASkippedPuzzleIsConfirmedThenClosesUnrecordedAndUnpaid()
+	{
+		GameManager manager = EnsureGameManager();
+		int nuggets = manager.Player.GetItemsCount(GameData.ItemType.gold_nugget);
+		int done = manager.Player.MinigamesCompleted.Count;
+		MinigameWindow window = Window(EMinigameType.Pipes);
+		Click(window.ButtonClose);
+		Click(manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.CONFIRM_WINDOW).transform.Find("ButtonYes").gameObject);
+		Run(1f);
+		Assert.True(window.gameObject.activeSelf);
+		Click(manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.CONFIRM_WINDOW).transform.Find("ButtonOk").gameObject);
+		Run(1f);
+		Assert.False(window.gameObject.activeSelf);
+		Assert.Equal(done, manager.Player.MinigamesCompleted.Count);
+		Assert.Equal(nuggets, manager.Player.GetItemsCount(GameData.ItemType.gold_nugget));
 	}
 }

@@ -116,7 +116,8 @@ public class SmallTypesTests
 		Assert.Equal(0, (int)TileType.TT_None);
 		Assert.Equal(1, (int)TileType.TT_Bottom);
 		Assert.Equal(9, TileType.TT_Grass - TileType.TT_Bottom);
-		Assert.True(TileType.TT_ItemRock - TileType.TT_Bottom == 7);
+		// GetTileAction's rock effect (index 7 or 8 from Bottom) and ItemInRockStrategy's check of a cleared tile (>= 9).
+		Assert.Equal(9, (int)TileType.TT_ItemRock);
 	}
 
 	[Fact]

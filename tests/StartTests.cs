@@ -9,35 +9,15 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The start through the game's own classes: profiles saved where ZStat reads them (ApplicationData/SilverTale,
-/// pointed at a fresh folder through XDG_CONFIG_HOME), the boot into the main menu asking for a profile, GameFlow's
+/// The start through the game's own classes: profiles saved where ZStat reads them (under the application-data
+/// folder, a fresh one through XDG_CONFIG_HOME), the boot into the main menu asking for a profile, GameFlow's
 /// forms, tutorials, sounds and texts.
 /// </summary>
-public class StartTests : IDisposable
+public class StartTests : GameTest
 {
-	readonly string _config;
-
 	public StartTests()
 	{
-		_config = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid());
-		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _config);
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_config, "unity"));
-		Host.Scenes.RegisterAll();
-		SceneManager.LoadScene(0);
-		Run(1f);
-	}
-
-	public void Dispose()
-	{
-		if (Directory.Exists(_config))
-			Directory.Delete(_config, true);
-	}
-
-	static GameManager Manager { get { return Singleton<GameManager>.Instance; } }
-
-	static void Run(float seconds)
-	{
-		for (float t = 0; t < seconds; t += 1 / 30f) Player.Frame(1 / 30f);
+		Boot();
 	}
 
 	static void Click(GameObject form, string path)
@@ -93,6 +73,49 @@ public class StartTests : IDisposable
 	}
 
 	[Fact]
+	public void APlayerAddedFromTheListNeedsAFreeNameChoosesTheModeAndReturnsToTheList()
+	{
+		ToMainMenuAs("Ann");
+		Open(UIConsts.FORM_ID.USER_SELECTION_WINDOW);
+		Run(1f);
+		Click(Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.USER_SELECTION_WINDOW), "ButtonAddNew");
+		GameObject newUser = Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.NEW_USER_WINDOW);
+		InputField input = newUser.transform.Find("NewUserWindowFon/InputField").GetComponent<InputField>();
+		Button ok = newUser.transform.Find("NewUserButtonOk").GetComponent<Button>();
+
+		input.text = "Ann";
+		Assert.True(newUser.transform.Find("NewUserWindowFon/NotAvailableText").gameObject.activeSelf);
+		Assert.False(ok.interactable);
+		input.text = "Bob";
+		Assert.True(ok.interactable);
+		Click(newUser, "NewUserButtonOk");
+		Click(Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.RELAXED_MODE), "RelaxedButtonNo");
+
+		Assert.Equal("Bob", Manager.Player.Name);
+		Assert.False(Manager.Player.RelaxedMode);
+		Assert.Equal(UIConsts.FORM_ID.USER_SELECTION_WINDOW, GameFlow.CurrentActiveWindowId);
+		Assert.Equal("Ann", Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.USER_SELECTION_WINDOW).transform.Find("Item_1/Text").GetComponent<Text>().text);
+	}
+
+	[Fact]
+	public void TheMainMenuOpensThePlayerListAndTheExitWindowWhoseNoClosesIt()
+	{
+		ToMainMenuAs("Ann");
+		GameObject menu = Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.MAIN_MENU);
+		Click(menu, "ButtonUsers");
+		Assert.Equal(UIConsts.FORM_ID.USER_SELECTION_WINDOW, GameFlow.CurrentActiveWindowId);
+		Click(Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.USER_SELECTION_WINDOW), "ButtonClose");
+
+		Click(menu, "ButtonExit");
+		GameObject exit = Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.EXIT_GAME_WINDOW);
+		Assert.Equal(UIConsts.FORM_ID.EXIT_GAME_WINDOW, GameFlow.CurrentActiveWindowId);
+		Assert.Equal(Localer.GetText("exit_game"), exit.transform.Find("ExitWindowFon/Text").GetComponent<Text>().text);
+		Click(exit, "ButtonNo");
+
+		Assert.False(Shown(UIConsts.FORM_ID.EXIT_GAME_WINDOW));
+	}
+
+	[Fact]
 	public void SettingsComeBackFromTheSaveFileThatZStatUploads()
 	{
 		PlayerSettings settings = new PlayerSettings();
@@ -103,7 +126,7 @@ public class StartTests : IDisposable
 		settings.LevelsInfo[2] = new MatchLevelInfo { RocksCount = 7, Scores = new ScoresData(3000) };
 		settings.Save(true);
 
-		Assert.True(File.Exists(Path.Combine(_config, "SilverTale", "save.die")));
+		Assert.Single(Directory.GetFiles(Dir, "save.die", SearchOption.AllDirectories));
 		PlayerSettings loaded = new PlayerSettings();
 		Assert.Equal("Ann", loaded.User.Name);
 		Assert.Equal(new[] { PlayerSettings.DEFAULT_USER, "Ann" }, loaded.Users.Keys.ToArray());

@@ -12,21 +12,13 @@ using Xunit;
 /// (also from nested containers); hiding clears the current window; the confirm window routes its answer
 /// by Data["type"].
 /// </summary>
-public class WindowsTests
+public class WindowsTests : GameTest
 {
 	public WindowsTests()
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "windows-tests-" + Guid.NewGuid()));
-		Host.Scenes.RegisterAll();
-		SceneManager.LoadScene(0);
-		Run(1f);
+		Boot();
 		Singleton<GameManager>.Instance.GameFlow.TransitToScene(UIConsts.SCENE_ID.MAINMENU);
 		Run(3f);
-	}
-
-	static void Run(float seconds)
-	{
-		for (float t = 0; t < seconds; t += 1 / 30f) Player.Frame(1 / 30f);
 	}
 
 	static GameObject Open(UIConsts.FORM_ID form, params object[] data)
@@ -124,6 +116,19 @@ public class WindowsTests
 	}
 
 	[Fact]
+	public void TheTempScreenHomeButtonGoesBackToTheMainMenu()
+	{
+		GameFlow flow = Singleton<GameManager>.Instance.GameFlow;
+		flow.TransitToScene(UIConsts.SCENE_ID.TEMP_SCENE);
+		Run(2f);
+
+		Click(flow.GetFormFromID(UIConsts.FORM_ID.TEMP_WINDOW), "MapButtonHome");
+		Run(2f);
+
+		Assert.Equal(UIConsts.SCENE_ID.MAINMENU, flow.GetCurrentScene());
+	}
+
+	[Fact]
 	public void TutorShowsItsTextAndClosesOnRequestReportingTheId()
 	{
 		string closed = null;
@@ -132,7 +137,7 @@ public class WindowsTests
 		try
 		{
 			GameObject form = Open(UIConsts.FORM_ID.TUTOR, "id", "1");
-			Assert.Equal(Localer.GetText("tutorial_1"), form.transform.Find("TutorFon/Text").GetComponent<Text>().text);
+			Assert.Equal(Localer.GetText("tutorial_1").Replace("{ct}", Localer.GetText("click")), form.transform.Find("TutorFon/Text").GetComponent<Text>().text);
 
 			EventData close = new EventData("OnTutorialCloseNeededEvent");
 			close.Data["id"] = "1";

@@ -87,9 +87,10 @@ namespace UnityEngine
 
 	public sealed class MovieTexture : Texture
 	{
-		public AudioClip audioClip { get; internal set; } = new AudioClip();
+		// A missing movie (the placeholder) is blank and silent: it has no sound track.
+		public AudioClip audioClip { get; internal set; }
 		public bool isPlaying { get; private set; }
-		public float duration { get { return audioClip.length; } }
+		public float duration { get { return audioClip != null ? audioClip.length : 0f; } }
 		public void Play() { isPlaying = true; }
 		public void Pause() { isPlaying = false; }
 		public void Stop() { isPlaying = false; }

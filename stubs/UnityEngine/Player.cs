@@ -65,6 +65,25 @@ namespace UnityEngine
 			SceneManager.RaiseLoaded(SceneManager.s_Active);
 		}
 
+		/// <summary>For tests: the player as a new run finds it. Every object is destroyed (OnDestroy runs), no scene is
+		/// registered, no scene, timer, coroutine or destroy is pending, nothing handles sceneLoaded, the input is released and time runs at normal speed.</summary>
+		public static void Reset()
+		{
+			foreach (var go in GameObject.s_All.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			s_Live.Clear();
+			s_Coroutines.Clear();
+			s_Invokes.Clear();
+			s_Destroys.Clear();
+			s_SceneBuilders.Clear();
+			s_SceneOrder.Clear();
+			s_PendingScene = null;
+			s_PendingOp = null;
+			Quitting = false;
+			SceneManager.ClearLoaded();
+			Input.Reset();
+			Time.timeScale = 1f;
+		}
+
 		/// <summary>Runs one frame of the given length: Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys.</summary>
 		public static void Frame(float seconds)
 		{
@@ -95,7 +114,7 @@ namespace UnityEngine
 		{
 			for (int guard = 0; guard < 100; guard++)
 			{
-				var pending = s_Live.Where(b => !b.m_Started && b.m_Awoken && b.isActiveAndEnabled && !b.m_Destroyed).ToArray();
+				var pending = s_Live.Where(b => !b.m_Started && b.m_Awoken && b.isActiveAndEnabled && !b.m_Destroyed && !Doomed(b)).ToArray();
 				if (pending.Length == 0) return;
 				foreach (var b in pending)
 				{
@@ -104,6 +123,12 @@ namespace UnityEngine
 					Call(b, "Start");
 				}
 			}
+		}
+
+		// Unity's rule: a behaviour destroyed before its Start (in Awake or OnEnable) never starts, so never updates.
+		static bool Doomed(MonoBehaviour b)
+		{
+			return s_Destroys.Any(d => d.At <= Time.time && (d.Target == b || (d.Target is GameObject g && b.transform.IsChildOf(g.transform))));
 		}
 
 		internal static MethodInfo FindMethod(Type type, string name, int argCount)
@@ -125,6 +150,8 @@ namespace UnityEngine
 		}
 
 		static void Call(Component c, string method) { CallMessage(c, method, null, false); }
+
+		internal static void SendToAll(string method) { foreach (var b in s_Live.ToArray()) if (b.isActiveAndEnabled && !b.m_Destroyed) Call(b, method); }
 
 		internal static bool CallMessage(Component c, string method, object value, bool withValue)
 		{

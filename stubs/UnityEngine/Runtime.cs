@@ -37,7 +37,17 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static void Quit() { Player.Quitting = true; Debug.Log("Application.Quit"); }
+		static bool s_QuitCancelled;
+		/// <summary>Sends OnApplicationQuit to the live behaviours; unless one calls CancelQuit, the host ends its loop.</summary>
+		public static void Quit()
+		{
+			s_QuitCancelled = false;
+			Player.SendToAll("OnApplicationQuit");
+			if (s_QuitCancelled) return;
+			Player.Quitting = true;
+			Debug.Log("Application.Quit");
+		}
+		public static void CancelQuit() { s_QuitCancelled = true; }
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 		public static void CaptureScreenshot(string filename) { }
 	}
@@ -118,6 +128,14 @@ namespace UnityEngine
 		{
 			if (pressed && s_Keys.Add(key)) s_KeysDown.Add(key);
 			if (!pressed && s_Keys.Remove(key)) s_KeysUp.Add(key);
+		}
+		internal static void Reset()
+		{
+			mousePosition = Vector3.zero;
+			for (int i = 0; i < 3; i++) s_Buttons[i] = false;
+			s_Keys.Clear();
+			s_Touches.Clear();
+			EndFrame();
 		}
 		internal static void EndFrame()
 		{

@@ -24,6 +24,7 @@ namespace UnityEngine.SceneManagement
 		internal static Scene s_Active = new Scene("", -1);
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
+		internal static void ClearLoaded() { sceneLoaded = null; }
 		internal static void RaiseLoaded(Scene s) { if (sceneLoaded != null) sceneLoaded(s, LoadSceneMode.Single); }
 		public static Scene GetActiveScene() { return s_Active; }
 		public static void LoadScene(string sceneName) { Player.RequestScene(sceneName); }

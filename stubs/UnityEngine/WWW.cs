@@ -23,7 +23,23 @@ namespace UnityEngine
 
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseProxy = true }) { Timeout = TimeSpan.FromSeconds(30) };
+		static HttpClient s_Client;
+		static string s_Proxy;
+
+		// HttpClient reads http_proxy once a process: a changed setting gets a new client.
+		static HttpClient Client()
+		{
+			string proxy = Environment.GetEnvironmentVariable("http_proxy");
+			if (s_Client == null || proxy != s_Proxy)
+			{
+				var handler = new HttpClientHandler();
+				if (!string.IsNullOrEmpty(proxy)) handler.Proxy = new System.Net.WebProxy(proxy);
+				s_Client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
+				s_Proxy = proxy;
+			}
+			return s_Client;
+		}
+
 		readonly Task m_Task;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
@@ -32,6 +48,7 @@ namespace UnityEngine
 		public WWW(string url, WWWForm form)
 		{
 			this.url = url;
+			var client = Client();
 			m_Task = Task.Run(async () =>
 			{
 				try
@@ -41,7 +58,7 @@ namespace UnityEngine
 						m_Bytes = File.ReadAllBytes(new Uri(url).LocalPath);
 						return;
 					}
-					var response = form == null ? await s_Client.GetAsync(url) : await s_Client.PostAsync(url, form.m_Content);
+					var response = form == null ? await client.GetAsync(url) : await client.PostAsync(url, form.m_Content);
 					m_Bytes = await response.Content.ReadAsByteArrayAsync();
 					if (!response.IsSuccessStatusCode) m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}

@@ -60,6 +60,24 @@ namespace UnityEngine.EventSystems
 			return true;
 		}
 
+		/// <summary>Unity's GraphicRaycaster: the topmost hittable UI object whose Graphic's rect holds that screen point (UI world units are screen pixels), or null.</summary>
+		public static GameObject Hit(Vector2 screenPos)
+		{
+			GameObject hit = null;
+			int best = int.MinValue;
+			foreach (var root in GameObject.s_All.Where(g => g.transform.parent == null).ToArray())
+				foreach (var g in root.GetComponentsInChildren<UI.Graphic>())
+				{
+					var c = g.canvas;
+					int order = c != null ? c.sortingOrder : 0;
+					var rt = g.rectTransform;
+					if (order < best || !g.enabled || !g.raycastTarget || rt == null || !Hittable(g.gameObject) || !rt.rect.Contains(rt.InverseTransformPoint(screenPos))) continue;
+					best = order;
+					hit = g.gameObject;
+				}
+			return hit;
+		}
+
 		static PointerEventData Data
 		{
 			get { if (s_Data == null) s_Data = new PointerEventData(EventSystem.current); return s_Data; }
