@@ -74,22 +74,29 @@ public class ModesTests : GameTest
 		return Manager.GameFlow.GetFormFromID(form).transform.Find(path).GetComponent<Text>().text;
 	}
 
-	[Fact]
-	public void AfterThePlayersMatchTheAiSwapsOnItsTurnAndHandsTheTurnBack()
+	/// <summary>
+	/// No line of three and no swap making one, then one swap for each side: T at (0, 20), (1, 20) and (2, 19) (and
+	/// (3, 20) for a line of four), U at (6, 20), (7, 20) and (8, 19).
+	/// </summary>
+	static void Layout(MatchBoard board, bool four)
 	{
-		BattleData battle = Battle();
-		MatchBoard board = Board();
-		// No line of three and no swap making one, then one swap for each side: T at (0, 20), (1, 20) and (2, 19),
-		// U at (6, 20), (7, 20) and (8, 19).
 		for (int y = 12; y <= 20; y++)
 			for (int x = 0; x < 9; x++)
 			{
 				Cell cell = board.GetCell(x, y);
 				cell.ChipType = (ChipType)((x + y) % 5 + 1);
-				if (y >= 19 && (x < 3 || x > 5) && (y == 20) != (x == 2 || x == 8))
-					cell.ChipType = x < 3 ? (ChipType)9 : (ChipType)10;
+				if (y >= 19 && (x < 3 || x > 5 || (four && x == 3)) && (y == 20) != (x == 2 || x == 8))
+					cell.ChipType = x < 4 ? (ChipType)9 : (ChipType)10;
 				cell.UpdateChipObject();
 			}
+	}
+
+	[Fact]
+	public void AfterThePlayersMatchTheAiSwapsOnItsTurnAndHandsTheTurnBack()
+	{
+		BattleData battle = Battle();
+		MatchBoard board = Board();
+		Layout(board, false);
 
 		Assert.True(board.SwapCell(board.GetCell(2, 19), board.GetCell(2, 20)));
 		Run(2f);
@@ -98,6 +105,23 @@ public class ModesTests : GameTest
 
 		Assert.Equal(2, board.MatchBoardData.MovesUsedBattle);
 		Assert.Equal(BattlePlayer.Player, battle.ActiveBattlePlayer);
+	}
+
+	[Fact]
+	public void AMatchOfFourEndsTheTurnOnlyOnceItsChipsHaveFlownAndFallen()
+	{
+		BattleData battle = Battle();
+		MatchBoard board = Board();
+		Layout(board, true);
+		bool moving = false;
+		EventManager.OnEndBattleTurn += e => moving |= board.GetAAction().Exists(a => a is FlyCellToCenterAction || a is FallCellAction || a is NewCellAction);
+
+		Assert.True(board.SwapCell(board.GetCell(2, 19), board.GetCell(2, 20)));
+		Run(10f);
+
+		Assert.False(moving);
+		Assert.Equal(BattlePlayer.Player, battle.ActiveBattlePlayer);
+		Assert.Equal(2, board.MatchBoardData.MovesUsedBattle);
 	}
 
 	[Fact]
