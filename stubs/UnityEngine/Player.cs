@@ -69,7 +69,8 @@ namespace UnityEngine
 		/// registered, no scene, timer, coroutine or destroy is pending, nothing handles sceneLoaded, the input is released and time runs at normal speed.</summary>
 		public static void Reset()
 		{
-			foreach (var go in GameObject.s_All.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			// the scene's objects go first, then those kept across scenes, as when the player closes
+			foreach (var go in GameObject.s_All.OrderBy(g => g.m_Scene.handle == Scene.DontDestroy.handle).ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			s_Live.Clear();
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
