@@ -48,7 +48,12 @@ namespace Host
 			switch (cmd)
 			{
 				case "wait": Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
-				case "click": PointerInput.Click(Require(arg)); Player.Frame(FrameTime); break;
+				case "click":
+					// an object of the world (a board cell) is clicked with the mouse at its screen point
+					if (!(Require(arg).transform is RectTransform)) { Pointer("down", arg); Pointer("up", arg); break; }
+					PointerInput.Click(Require(arg));
+					Player.Frame(FrameTime);
+					break;
 				case "down": case "move": case "up": Pointer(cmd, arg); break;
 				case "key":
 					var key = (KeyCode)Enum.Parse(typeof(KeyCode), arg);
