@@ -112,7 +112,12 @@ namespace Host
 			}
 			if (cmd == "down") PointerInput.Down(go, pos);
 			else if (cmd == "move") PointerInput.Move(go, pos);
-			else PointerInput.Up(go, pos);
+			else
+			{
+				// a real mouse reaches the point of release while still pressed
+				if (Input.GetMouseButton(0) && (Vector2)Input.mousePosition != pos) { PointerInput.Move(go, pos); Player.Frame(FrameTime); }
+				PointerInput.Up(go, pos);
+			}
 			Player.Frame(FrameTime);
 		}
 
