@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Match3;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -135,8 +136,11 @@ public class SavingTests : GameTest
 		Manager.Settings.SetTutorials(false);
 		user.SkipMinigames = true;
 		Manager.Settings.SetCustomCursorName("custom_cursor_2");
+		Manager.Settings.UserSelectionNorm = new Vector2(6, 0.5f);
+		Manager.Settings.LevelsInfo[2] = new MatchLevelInfo { RocksCount = 7, Scores = new ScoresData(3000) };
 
 		Manager.Settings.Save(true);
+		Assert.Single(Directory.GetFiles(Dir, "save.die", SearchOption.AllDirectories));
 		Restart();
 
 		user = Manager.Player;
@@ -152,5 +156,8 @@ public class SavingTests : GameTest
 		Assert.False(user.Tutorials);
 		Assert.True(user.SkipMinigames);
 		Assert.Equal(new[] { "custom_cursor_2" }, user.CustomCursorsUsed);
+		Assert.Equal(new[] { PlayerSettings.DEFAULT_USER, "k" }, Manager.Settings.Users.Keys.ToArray());
+		Assert.Equal(new Vector2(6, 0.5f), Manager.Settings.UserSelectionNorm);
+		Assert.Equal(3000, Manager.Settings.LevelsInfo[2].Scores.StarPointsNeeded[2]);
 	}
 }

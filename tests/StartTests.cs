@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Match3;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -113,27 +112,6 @@ public class StartTests : GameTest
 		Click(exit, "ButtonNo");
 
 		Assert.False(Shown(UIConsts.FORM_ID.EXIT_GAME_WINDOW));
-	}
-
-	[Fact]
-	public void SettingsComeBackFromTheSaveFileThatZStatUploads()
-	{
-		PlayerSettings settings = new PlayerSettings();
-		settings.AddUser("Ann");
-		settings.ChangeUser("Ann");
-		settings.User.AddItem(GameData.ItemType.diamond, 3);
-		settings.UserSelectionNorm = new Vector2(6, 0.5f);
-		settings.LevelsInfo[2] = new MatchLevelInfo { RocksCount = 7, Scores = new ScoresData(3000) };
-		settings.Save(true);
-
-		Assert.Single(Directory.GetFiles(Dir, "save.die", SearchOption.AllDirectories));
-		PlayerSettings loaded = new PlayerSettings();
-		Assert.Equal("Ann", loaded.User.Name);
-		Assert.Equal(new[] { PlayerSettings.DEFAULT_USER, "Ann" }, loaded.Users.Keys.ToArray());
-		Assert.Equal(3, loaded.User.GetItemsCount(GameData.ItemType.diamond));
-		Assert.Equal(settings.User.TrophiesItems.Count, loaded.User.TrophiesItems.Count);
-		Assert.Equal(new Vector2(6, 0.5f), loaded.UserSelectionNorm);
-		Assert.Equal(3000, loaded.LevelsInfo[2].Scores.StarPointsNeeded[2]);
 	}
 
 	[Fact]

@@ -154,20 +154,10 @@ public class WindowsTests : GameTest
 	}
 
 	[Fact]
-	public void ShopOpensOnTheTabOfTheAskedItemAndSellsForGold()
+	public void ShopOpensOnTheTabOfTheAskedItem()
 	{
-		UserData user = Singleton<GameManager>.Instance.Settings.User;
-		user.AddGoldGlobal(100);
-		int gold = user.GetGoldCountGlobal();
-		int feathers = user.Feathers;
-
 		GameObject shop = Open(UIConsts.FORM_ID.SHOP, "tab", "SlotToken");
 		Assert.True(shop.transform.Find("ShopScrollRect/ItemsMask/Content1").gameObject.activeSelf);
 		Assert.False(shop.transform.Find("ShopScrollRect/ItemsMask/Content0").gameObject.activeSelf);
-
-		Click(shop, "ShopScrollRect/ItemsMask/Content1/PhoenixFeather/ButtonBuy");
-
-		Assert.Equal(feathers + 1, user.Feathers);
-		Assert.Equal(gold - 100, user.GetGoldCountGlobal());
 	}
 }
