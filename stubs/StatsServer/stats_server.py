@@ -1,4 +1,3 @@
-#!/usr/bin/env python3
 # Stand-in of the studio's statistics server (the POST that ZStat.PostSessionToServer sends): listens on
 # 127.0.0.1 only and answers every POST with 200 "OK"; a run reaches it through http_proxy. See README.md.
 # Usage: python3 stubs/StatsServer/stats_server.py [port, default 8808]
