@@ -50,8 +50,9 @@ namespace Host
 				case "wait": Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "click":
 					// an object of the world (a board cell) is clicked with the mouse at its screen point
-					if (!(Require(arg).transform is RectTransform)) { Pointer("down", arg); Pointer("up", arg); break; }
-					PointerInput.Click(Require(arg));
+					var target = Require(arg);
+					if (!(target.transform is RectTransform)) { Pointer("down", arg); Pointer("up", arg); break; }
+					PointerInput.Click(target);
 					Player.Frame(FrameTime);
 					break;
 				case "down": case "move": case "up": Pointer(cmd, arg); break;
