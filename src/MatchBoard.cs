@@ -267,7 +267,7 @@ public class MatchBoard : ZActionWorker
 				Cell cell = MapData.GetCell(row, col);
 				ChipType cellId = cell.ChipType;
 				
-				if((cellId >= ChipType.Food &&  cellId <= ChipType.WhiteOwl))
+				if((cellId >= ChipType.Food &&  cellId <= ChipType.GreenBottle))
 				{
 					if(cellId == colCellId)
 					{
@@ -308,7 +308,7 @@ public class MatchBoard : ZActionWorker
 				Cell cell = MapData.GetCell(row, col);
 				ChipType cellId = cell.ChipType;
 				
-				if((cellId >= ChipType.Food &&  cellId <= ChipType.WhiteOwl))
+				if((cellId >= ChipType.Food &&  cellId <= ChipType.GreenBottle))
 				{
 					if(cellId == rowCellId)
 					{

@@ -125,7 +125,7 @@ public class PortalStrategy : IBoardStrategy
                             // Candidates are plain chips in the portal's gem area that are not
                             // special, ice or chained, and are not already resting on a gap
                             // (IsGemCellBottom).
-                            if (cell != null && cell.AreaIndex == portal.GemsAreaIndex && cell.IsChip() && cell.ChipType < ChipType.GreenBottle &&
+                            if (cell != null && cell.AreaIndex == portal.GemsAreaIndex && cell.IsChip() && cell.ChipType <= ChipType.GreenBottle &&
                                 cell.CellType == CellType.CT_Normal && !IsGemCellBottom(cell) && !cell.IsIce() && !cell.IsChain())
                             {
                                 aGemCell.Add(cell);

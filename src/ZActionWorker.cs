@@ -9,7 +9,8 @@ public class ZActionWorker
 
 	public ZAction AddParalelAction(ZAction action)
 	{
-		_aAction.Add(action);
+		if (action != null)
+			_aAction.Add(action);
 		return action;
 	}
 

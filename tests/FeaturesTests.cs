@@ -307,6 +307,22 @@ public class FeaturesTests : GameTest
 	}
 
 	[Fact]
+	public void AnInstaItemDueWhileTheBoardIsPausedIsDroppedAndTheBoardPlaysOn()
+	{
+		MatchBoard board = Level(8);
+		board.PauseType = BoardPauseType.BPT_Input;
+		EventData e = new EventData("OnUsePowerupAfterItemAnimEvent");
+		e.Data["instaPowerupItem"] = GameData.GetStringFromInventoryItem(GameData.ItemType.Insta_tornado);
+		Manager.EventManager.CallOnUsePowerupAfterItemAnimEvent(e);
+		Assert.Empty(board.PowerUpWorker.GetAAction());
+		board.PauseType = BoardPauseType.BPT_None;
+
+		Swap(board, 1, 3, 1, 4, T, 0, 4, T, 2, 4, T, 1, 3);
+		Assert.Equal(CellType.CT_SpiderWeb, board.GetCell(0, 0).CellType);
+		Assert.NotEqual(T, board.GetCell(1, 4).ChipType);
+	}
+
+	[Fact]
 	public void ABombDraggedFromTheDockClearsTheCellsAroundItAndIsUsedUp()
 	{
 		Manager.Player.PowerUpsState[GameData.PowerUpType.Bomb] = 1;

@@ -203,35 +203,28 @@ public class OptionsTests : GameTest
 	}
 
 	[Fact]
-	public void MoreGamesShowsWhenTheFileSaysSoAndItsPagesOpenTheirLinks()
+	public void MoreGamesShowsTheShippedGamesAndItsPagesOpenTheirLinks()
 	{
-		string file = Path.Combine(Application.streamingAssetsPath, "more_games.xml");
-		string shipped = File.ReadAllText(file);
 		TextWriter console = Console.Out;
 		StringWriter output = new StringWriter();
+		MainMenu();
+		Click(Form(UIConsts.FORM_ID.MAIN_MENU), "ButtonMoreGames");
+		GameObject window = Form(UIConsts.FORM_ID.MORE_GAMES);
+		Run(1f);
+		Assert.Equal("First game", window.transform.Find("MoreGamesFon/Cont/Text").GetComponent<Text>().text);
+		Assert.False(window.transform.Find("MoreGamesFon/ButtonScrollLeft").gameObject.activeSelf);
+		Click(window, "MoreGamesFon/ButtonScrollRight");
+		Assert.False(window.transform.Find("MoreGamesFon/ButtonScrollRight").gameObject.activeSelf);
 		try
 		{
-			File.WriteAllText(file, "<moregames><show>true</show><link path=\"https://example.com/a\"/><link path=\"https://example.com/b\"/></moregames>");
-			Manager.GameData.LoadMoreGamesData();
-			MainMenu();
-			Click(Form(UIConsts.FORM_ID.MAIN_MENU), "ButtonMoreGames");
-			GameObject window = Form(UIConsts.FORM_ID.MORE_GAMES);
-			Assert.False(window.transform.Find("MoreGamesFon/ButtonScrollLeft").gameObject.activeSelf);
-			Click(window, "MoreGamesFon/ButtonScrollRight");
-			Assert.False(window.transform.Find("MoreGamesFon/ButtonScrollRight").gameObject.activeSelf);
 			Console.SetOut(output);
 			Click(window, "ButtonDownload");
 		}
 		finally
 		{
 			Console.SetOut(console);
-			File.WriteAllText(file, shipped);
-			Manager.GameData.LoadMoreGamesData();
 		}
-
-		Assert.Contains("OpenURL: https://example.com/b", output.ToString());
-		MainMenu();
-		Assert.False(Form(UIConsts.FORM_ID.MAIN_MENU).transform.Find("ButtonMoreGames").gameObject.activeSelf);
+		Assert.Contains("OpenURL: https://example.com/games/second", output.ToString());
 	}
 
 	[Fact]
