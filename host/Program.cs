@@ -72,7 +72,11 @@ namespace Host
 					field.onEndEdit.Invoke(field.text);
 					Player.Frame(FrameTime);
 					break;
-				case "show": Console.Write(Show(arg.Length == 0 ? null : Require(arg))); break;
+				case "show":
+					Console.Write(Show(arg.Length == 0 ? null : Require(arg)));
+					// what the last frame's OnGUI drew (the board's diagnostics while cheats are on)
+					foreach (var label in GUI.Labels) Console.WriteLine("GUI.Label \"" + label + "\"");
+					break;
 				case "quit": Application.Quit(); break;
 				// a developer's scene that no game path loads (TestMinigamesScene), opened as from the editor
 				case "scene": UnityEngine.SceneManagement.SceneManager.LoadScene(arg); Player.Frame(FrameTime); break;

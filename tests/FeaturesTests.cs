@@ -342,6 +342,33 @@ public class FeaturesTests : GameTest
 	}
 
 	[Fact]
+	public void APressOnTheHudGivesAPickedBombBackAndAPressOnTheBoardUsesIt()
+	{
+		Manager.Player.PowerUpsState[GameData.PowerUpType.Bomb] = 1;
+		MatchBoard board = Level(5);
+		Assert.True(UnityEngine.EventSystems.PointerInput.Click(GameObject.Find("PowerUpBomb")));
+		Run(0.3f);
+		GameObject flag = GameObject.Find("LevelNameFlag");
+		UnityEngine.EventSystems.PointerInput.Down(flag, flag.transform.position);
+		Run(0.1f);
+		UnityEngine.EventSystems.PointerInput.Up(flag, flag.transform.position);
+		Run(0.3f);
+		Assert.IsType<BoardMouseMatchingState>(board.MouseState);
+		Assert.Equal(1, Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
+
+		Assert.True(UnityEngine.EventSystems.PointerInput.Click(GameObject.Find("PowerUpBomb")));
+		Run(0.3f);
+		Vector2 cell = board.GetCamera().WorldToScreenPoint(board.GetCell(4, 6).transform.position);
+		UnityEngine.EventSystems.PointerInput.Move(null, cell);
+		Run(0.1f);
+		UnityEngine.EventSystems.PointerInput.Down(null, cell);
+		Run(0.1f);
+		UnityEngine.EventSystems.PointerInput.Up(null, cell);
+		Run(2f);
+		Assert.Equal(0, Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
+	}
+
+	[Fact]
 	public void LightningStrikesEveryChipOfTheTappedColour()
 	{
 		MatchBoard board = Level(5);

@@ -270,6 +270,7 @@ public class OptionsTests : GameTest
 			Key((KeyCode)c);
 		Assert.True(MatchCheats.IsCheatEnabled);
 		Assert.Equal("Cheats enabled!", GameObject.Find("CheatsEnabled(Clone)").GetComponentInChildren<Text>().text);
+		Assert.Equal("L:1", GUI.Labels[0]);
 		Key(KeyCode.F1);
 		Run(2f);
 		Assert.Equal(1, board.MatchBoardData.MovesUsed);
@@ -277,6 +278,7 @@ public class OptionsTests : GameTest
 		foreach (char c in MatchCheats.CHEAT_CODE)
 			Key((KeyCode)c);
 		Assert.False(MatchCheats.IsCheatEnabled);
+		Assert.Empty(GUI.Labels);
 	}
 
 	[Fact]

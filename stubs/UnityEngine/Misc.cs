@@ -1,4 +1,5 @@
-// Stand-in of Unity's Animator, Collider2D, Gizmos and immediate-mode GUI (Unity engine): holders and no-ops, nothing is drawn; see README.md.
+// Stand-in of Unity's Animator, Collider2D, Gizmos and immediate-mode GUI (Unity engine): holders and no-ops, nothing is drawn;
+// GUI keeps the labels of the frame's OnGUI pass for the host to print; see README.md.
 namespace UnityEngine
 {
 	public sealed class Animator : Behaviour
@@ -32,7 +33,13 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
+		static readonly System.Collections.Generic.List<string> s_Labels = new System.Collections.Generic.List<string>();
+
+		/// <summary>The texts that the last OnGUI pass drew, in order.</summary>
+		public static string[] Labels { get { return s_Labels.ToArray(); } }
+		internal static void BeginFrame() { s_Labels.Clear(); }
+
+		public static void Label(Rect position, string text) { s_Labels.Add(text); }
+		public static void Label(Rect position, string text, GUIStyle style) { s_Labels.Add(text); }
 	}
 }

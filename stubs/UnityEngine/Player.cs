@@ -66,7 +66,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>For tests: the player as a new run finds it. Every object is destroyed (OnDestroy runs), no scene is
-		/// registered, no scene, timer, coroutine or destroy is pending, nothing handles sceneLoaded, the input is released and time runs at normal speed.</summary>
+		/// registered, no scene, timer, coroutine or destroy is pending, nothing handles sceneLoaded, the input is released (the pointer over no UI) and time runs at normal speed.</summary>
 		public static void Reset()
 		{
 			// the scene's objects go first, then those kept across scenes, as when the player closes
@@ -82,10 +82,11 @@ namespace UnityEngine
 			Quitting = false;
 			SceneManager.ClearLoaded();
 			Input.Reset();
+			EventSystems.EventSystem.PointerOverGameObject = false;
 			Time.timeScale = 1f;
 		}
 
-		/// <summary>Runs one frame of the given length: Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys.</summary>
+		/// <summary>Runs one frame of the given length: Start, Update, Invoke, coroutines, LateUpdate, end of frame, OnGUI, destroys.</summary>
 		public static void Frame(float seconds)
 		{
 			Time.Advance(seconds);
@@ -102,6 +103,8 @@ namespace UnityEngine
 			RunCoroutines(false);
 			foreach (var b in s_Live.ToArray()) if (b.m_Started && b.isActiveAndEnabled && !b.m_Destroyed) Call(b, "LateUpdate");
 			RunCoroutines(true);
+			GUI.BeginFrame();
+			foreach (var b in s_Live.ToArray()) if (b.m_Started && b.isActiveAndEnabled && !b.m_Destroyed) Call(b, "OnGUI");
 			foreach (var d in s_Destroys.ToArray())
 			{
 				if (Time.time < d.At) continue;

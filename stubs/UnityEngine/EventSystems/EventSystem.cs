@@ -22,7 +22,7 @@ namespace UnityEngine.EventSystems
 		bool m_Selecting;
 
 		public static EventSystem current { get; set; }
-		// What IsPointerOverGameObject answers: the host sets it (Unity would raycast the UI under the pointer).
+		// What IsPointerOverGameObject answers: PointerInput sets it on each press, move and release, true over a UI object that takes raycasts (the object pressed, moved over or released over).
 		public static bool PointerOverGameObject { get; set; }
 
 		public int pixelDragThreshold = 5;

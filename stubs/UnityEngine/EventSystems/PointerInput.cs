@@ -78,6 +78,12 @@ namespace UnityEngine.EventSystems
 			return hit;
 		}
 
+		// Unity's raycast meets a UI object through its Graphics: on it or below it, one that takes raycasts.
+		static bool OverUI(GameObject go)
+		{
+			return go != null && go.transform is RectTransform && go.GetComponentsInChildren<UI.Graphic>().Any(g => g.enabled && g.raycastTarget);
+		}
+
 		static PointerEventData Data
 		{
 			get { if (s_Data == null) s_Data = new PointerEventData(EventSystem.current); return s_Data; }
@@ -101,6 +107,7 @@ namespace UnityEngine.EventSystems
 		{
 			if (!Hittable(go)) go = null;
 			Input.mousePosition = screenPos;
+			EventSystem.PointerOverGameObject = OverUI(go);
 			Input.SetMouseButton(0, true);
 			var d = Data;
 			d.delta = screenPos - d.position;
@@ -127,6 +134,7 @@ namespace UnityEngine.EventSystems
 		{
 			if (!Hittable(go)) go = null;
 			Input.mousePosition = screenPos;
+			EventSystem.PointerOverGameObject = OverUI(go);
 			var d = Data;
 			d.delta = screenPos - d.position;
 			d.position = screenPos;
@@ -153,6 +161,7 @@ namespace UnityEngine.EventSystems
 		{
 			if (!Hittable(go)) go = null;
 			Input.mousePosition = screenPos;
+			EventSystem.PointerOverGameObject = OverUI(go);
 			Input.SetMouseButton(0, false);
 			var d = Data;
 			d.delta = screenPos - d.position;
