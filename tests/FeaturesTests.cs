@@ -103,7 +103,7 @@ public class FeaturesTests : GameTest
 	}
 
 	[Fact]
-	public void AnItemFoundOnTheBoardAndUsedOnItsObstacleOpensTheAreaBehind()
+	public void AnItemFoundOnTheBoardAndUsedOnItsObstacleOpensTheAreaBehindAndItsEyeButtonMovesBack()
 	{
 		MatchBoard board = Level(12);
 		Assert.True(board.GetCell(4, 14).Locked);
@@ -117,6 +117,13 @@ public class FeaturesTests : GameTest
 		Assert.True(board.GetCell(4, 14).IsChip());
 		Assert.Equal(1, board.MatchBoardData.ActiveArea);
 		Assert.True(GameObject.Find("BoardBackground").transform.position.y < background.y);
+
+		Hover(board, board.GetCell(4, 10));
+		GameObject eye = GameObject.Find("ObstacleMoveButton");
+		Assert.Equal(1f, eye.GetComponent<UnityEngine.UI.Image>().color.a);
+		Assert.True(UnityEngine.EventSystems.PointerInput.Click(eye));
+		Run(2f);
+		Assert.Equal(0, board.MatchBoardData.ActiveArea);
 	}
 
 	[Fact]
@@ -329,9 +336,13 @@ public class FeaturesTests : GameTest
 		MatchBoard board = Level(5);
 		Assert.Equal(1, Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
 
-		Assert.True(UnityEngine.EventSystems.PointerInput.Click(GameObject.Find("PowerUpBomb")));
+		GameObject bomb = GameObject.Find("PowerUpBomb");
+		Vector2 cell = board.GetCamera().WorldToScreenPoint(board.GetCell(4, 6).transform.position);
+		UnityEngine.EventSystems.PointerInput.Down(bomb, bomb.transform.position);
+		Run(0.1f);
+		UnityEngine.EventSystems.PointerInput.Move(null, cell);
 		Run(0.3f);
-		Tap(board, board.GetCell(4, 6));
+		UnityEngine.EventSystems.PointerInput.Up(null, cell);
 		Run(2f);
 
 		Assert.Equal(0, Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
