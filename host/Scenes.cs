@@ -62,7 +62,7 @@ namespace Host
 
 		/// <summary>
 		/// The GameManager object lives on through every scene, and with it what it holds: the prefabs cache and the
-		/// loader splash shown while a scene loads.
+		/// loader splash shown while a scene loads. The scene also holds the time-bomb.
 		/// </summary>
 		static void StartGameScene()
 		{
@@ -79,6 +79,11 @@ namespace Host
 			splash.m_UIBlocker = Rect("UIBlocker", loader.transform, Vector3.zero).gameObject.AddComponent<Image>();
 			splash.m_Image = Rect("Spinner", loader.transform, Vector3.zero).gameObject.AddComponent<Image>();
 			loader.SetActive(true);
+			// the build-expiry flag, armed, with the length and date that the code gives it
+			var timeBomb = new GameObject("TimeBomb");
+			timeBomb.SetActive(false);
+			timeBomb.AddComponent<TimeBomb>().BombActivated = true;
+			timeBomb.SetActive(true);
 		}
 
 		/// <summary>
@@ -91,10 +96,11 @@ namespace Host
 			camera.orthographicSize = 5.4f;
 			var fon = new GameObject("MainMenuFon");
 			var weather = fon.AddComponent<WeatherController>();
-			weather.NormalSounds = new List<string>();
-			weather.FogSounds = new List<string>();
-			weather.RainSounds = new List<string>();
-			weather.HeavyRainSounds = new List<string>();
+			// each weather's ambience: the sound names that its code plays (the clips load as placeholders)
+			weather.NormalSounds = new List<string> { "weather_sun", "Wind" };
+			weather.FogSounds = new List<string> { "weather_wind" };
+			weather.RainSounds = new List<string> { "Rain" };
+			weather.HeavyRainSounds = new List<string> { "weather_strong_rain", "weather_strong_rain_thunder" };
 			weather.NormalObjects = Child("NormalObjects", fon);
 			weather.FogObjects = Child("FogObjects", fon);
 			weather.RainObjects = Child("RainObjects", fon);

@@ -80,12 +80,16 @@ public class EconomyTests : GameTest
 	}
 
 	[Fact]
-	public void AnUpgradeSpendsGoldRebuildsItsCastlePartAndIsKeptAndOneTooDearIsRefused()
+	public void APartsPreviewShowsItFinishedAndAnUpgradeSpendsGoldRebuildsItAndIsKeptAndOneTooDearIsRefused()
 	{
 		UserData user = ToMainMenu(200);
 		GameObject oldRoof = GameObject.Find("Restore").transform.Find("u_roof_s").gameObject;
 		GameObject newRoof = GameObject.Find("Restore").transform.Find("u_roof_f").gameObject;
 		Assert.True(oldRoof.activeSelf);
+		Assert.False(newRoof.activeSelf);
+		Click(UIConsts.FORM_ID.RESTORE_MAIN_MENU, "RestorePanel/TempUpgradesButtons/TempUpgradesViewButton_0");
+		Assert.True(newRoof.activeSelf);
+		Click(UIConsts.FORM_ID.RESTORE_MAIN_MENU, "RestorePanel/TempUpgradesButtons/TempUpgradesViewButton_0");
 		Assert.False(newRoof.activeSelf);
 
 		Click(UIConsts.FORM_ID.RESTORE_MAIN_MENU, "RestorePanel/ItemsContainer/item_0", 5f);

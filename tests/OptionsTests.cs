@@ -299,16 +299,13 @@ public class OptionsTests : GameTest
 	}
 
 	[Fact]
-	public void TheTimeBombGoesOffOnlyWhenActivatedAndPastItsLength()
+	public void TheStartSceneSetsTheTimeBombWhichGoesOffOnlyWhenActivatedAndPastItsLength()
 	{
-		TimeBomb bomb = new GameObject("TimeBomb").AddComponent<TimeBomb>();
-		Assert.Equal(0, PlayerPrefs.GetInt("TimeBomb", -1));
-
-		GameObject armed = new GameObject("ArmedBomb");
-		armed.SetActive(false);
-		armed.AddComponent<TimeBomb>().BombActivated = true;
-		armed.SetActive(true);
+		Boot();
 		Assert.Equal(1, PlayerPrefs.GetInt("TimeBomb", -1));
+
+		new GameObject("UnarmedBomb").AddComponent<TimeBomb>();
+		Assert.Equal(0, PlayerPrefs.GetInt("TimeBomb", -1));
 
 		GameObject later = new GameObject("LaterBomb");
 		later.SetActive(false);
