@@ -50,6 +50,15 @@ public class GameManager : Singleton<GameManager>
 		foreach (GameData.ItemType item in Enum.GetValues(typeof(GameData.ItemType)))
 			ItemSprites[item] = AtlasFramesCache.CreateSpriteFromAtlas(MatchConsts.ITEMS_ATLAS, item + ".png");
 		SceneManager.sceneLoaded += OnSceneLoaded;
+		EventManager.OnTrophyCompletedEvent += OnTrophyCompleted;
+	}
+
+	/// <summary>
+	/// A completed trophy pays its reward in gold.
+	/// </summary>
+	private void OnTrophyCompleted(EventData e)
+	{
+		Player.AddGoldGlobal(GameData.XMLtrophiesData[(ETrophyType)e.Data["type"]].Reward, false);
 	}
 
 	void Start()

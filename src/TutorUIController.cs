@@ -60,6 +60,9 @@ public class TutorUIController : BaseUIController
 		{
 			_arrow.HideArrow();
 		}
+		// Tutorial 35 sends the player to the bomb dock's buy button (BombPowerUpDock.OnTutor35).
+		if (_id == "35")
+			Singleton<GameManager>.Instance.EventManager.CallOnTutor35Event(new EventData("OnTutor35Event"));
 		return true;
 	}
 

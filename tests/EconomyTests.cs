@@ -127,7 +127,8 @@ public class EconomyTests : GameTest
 		Click(UIConsts.FORM_ID.RESTORE_MAIN_MENU, flag, 2f);
 
 		Assert.True(user.IsAllUpgraded());
-		Assert.Equal(0, user.GetGoldCountGlobal());
+		// all the gold paid, then the three rebuild trophies' rewards
+		Assert.Equal(100 + 250 + 500, user.GetGoldCountGlobal());
 		Assert.True(user.TrophiesItems[ETrophyType.RebuildTheEntireCastle].Completed);
 		Assert.Equal(0f, Form(UIConsts.FORM_ID.RESTORE_MAIN_MENU).Find("RestorePanel").GetComponent<CanvasGroup>().alpha);
 		Run(5f);

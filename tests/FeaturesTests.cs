@@ -353,6 +353,23 @@ public class FeaturesTests : GameTest
 	}
 
 	[Fact]
+	public void WithoutBombsTutorialThirtyFiveComesInsteadOfEightPointsAtTheBuyButtonAndGivesGold()
+	{
+		foreach (string id in Manager.GameData.XMLtutorialsData.Keys.Where(id => id != "8" && id != "35"))
+			Manager.Player.SetTutorialShowed(id);
+		Manager.Player.Tutorials = true;
+		Manager.Player.PowerUpsState[GameData.PowerUpType.Bomb] = 1;
+		Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb] = 0;
+		int gold = Manager.Player.GetGoldCountGlobal();
+		Level(4);
+		Run(6f);
+
+		Assert.Equal(UIConsts.FORM_ID.TUTOR, GameFlow.CurrentActiveWindowId);
+		Assert.True(GameObject.Find("arrow_tutor_8").activeSelf);
+		Assert.Equal(gold + 50, Manager.Player.GetGoldCountGlobal());
+	}
+
+	[Fact]
 	public void APressOnTheHudGivesAPickedBombBackAndAPressOnTheBoardUsesIt()
 	{
 		Manager.Player.PowerUpsState[GameData.PowerUpType.Bomb] = 1;

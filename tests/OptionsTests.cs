@@ -163,7 +163,7 @@ public class OptionsTests : GameTest
 	}
 
 	[Fact]
-	public void AChosenCursorTurnsCustomCursorsOnAndTryingAllThreeEarnsTheTrophyWhenClosedInALevel()
+	public void AChosenCursorTurnsCustomCursorsOnAndTryingAllThreeEarnsTheTrophyAndItsRewardWhenClosedInALevel()
 	{
 		MainMenu();
 		Transform options = Options();
@@ -177,9 +177,11 @@ public class OptionsTests : GameTest
 		Click(options.gameObject, "ButtonClose");
 		Assert.False(Manager.Player.TrophiesItems[ETrophyType.TryAllCustomCursors].Completed);
 
+		int gold = Manager.Player.GetGoldCountGlobal();
 		Level(1);
 		Click(Options().gameObject, "ButtonClose");
 		Assert.True(Manager.Player.TrophiesItems[ETrophyType.TryAllCustomCursors].Completed);
+		Assert.Equal(gold + Manager.GameData.XMLtrophiesData[ETrophyType.TryAllCustomCursors].Reward, Manager.Player.GetGoldCountGlobal());
 	}
 
 	[Fact]

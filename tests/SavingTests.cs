@@ -125,13 +125,13 @@ public class SavingTests : GameTest
 	public void AProfileKeepsItsGoldProgressItemsUpgradesTrophiesAndOptionsThroughTheSaveFile()
 	{
 		UserData user = Manager.Player;
+		user.OnTrophyEvent(ETrophyType.ViewEntireCredits, 1);
 		user._Resources[ResourceType.Gold] = 1234;
 		user.LevelsStates[1].Completed = true;
 		user.LevelsStates[1].Stars = 2;
 		user.CurrentLevelNumber = 2;
 		user.AddItem(GameData.ItemType.gold_nugget, 5);
 		user.Upgrades[Manager.GameData.UpgradesList[0]] = 1;
-		user.OnTrophyEvent(ETrophyType.ViewEntireCredits, 1);
 		Manager.Settings.SetMusicVolume(0.25f);
 		Manager.Settings.SetTutorials(false);
 		user.SkipMinigames = true;
