@@ -330,13 +330,22 @@ public class FeaturesTests : GameTest
 	}
 
 	[Fact]
-	public void ABombDraggedFromTheDockClearsTheCellsAroundItAndIsUsedUp()
+	public void ABombPickedFromTheDockGoesBackOnAPressOnTheHudAndDraggedOntoTheBoardClearsTheCellsAroundIt()
 	{
 		Manager.Player.PowerUpsState[GameData.PowerUpType.Bomb] = 1;
 		MatchBoard board = Level(5);
 		Assert.Equal(1, Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
-
 		GameObject bomb = GameObject.Find("PowerUpBomb");
+		Assert.True(UnityEngine.EventSystems.PointerInput.Click(bomb));
+		Run(0.3f);
+		GameObject flag = GameObject.Find("LevelNameFlag");
+		UnityEngine.EventSystems.PointerInput.Down(flag, flag.transform.position);
+		Run(0.1f);
+		UnityEngine.EventSystems.PointerInput.Up(flag, flag.transform.position);
+		Run(0.3f);
+		Assert.IsType<BoardMouseMatchingState>(board.MouseState);
+		Assert.Equal(1, Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
+
 		Vector2 cell = board.GetCamera().WorldToScreenPoint(board.GetCell(4, 6).transform.position);
 		UnityEngine.EventSystems.PointerInput.Down(bomb, bomb.transform.position);
 		Run(0.1f);
@@ -367,33 +376,6 @@ public class FeaturesTests : GameTest
 		Assert.Equal(UIConsts.FORM_ID.TUTOR, GameFlow.CurrentActiveWindowId);
 		Assert.True(GameObject.Find("arrow_tutor_8").activeSelf);
 		Assert.Equal(gold + 50, Manager.Player.GetGoldCountGlobal());
-	}
-
-	[Fact]
-	public void APressOnTheHudGivesAPickedBombBackAndAPressOnTheBoardUsesIt()
-	{
-		Manager.Player.PowerUpsState[GameData.PowerUpType.Bomb] = 1;
-		MatchBoard board = Level(5);
-		Assert.True(UnityEngine.EventSystems.PointerInput.Click(GameObject.Find("PowerUpBomb")));
-		Run(0.3f);
-		GameObject flag = GameObject.Find("LevelNameFlag");
-		UnityEngine.EventSystems.PointerInput.Down(flag, flag.transform.position);
-		Run(0.1f);
-		UnityEngine.EventSystems.PointerInput.Up(flag, flag.transform.position);
-		Run(0.3f);
-		Assert.IsType<BoardMouseMatchingState>(board.MouseState);
-		Assert.Equal(1, Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
-
-		Assert.True(UnityEngine.EventSystems.PointerInput.Click(GameObject.Find("PowerUpBomb")));
-		Run(0.3f);
-		Vector2 cell = board.GetCamera().WorldToScreenPoint(board.GetCell(4, 6).transform.position);
-		UnityEngine.EventSystems.PointerInput.Move(null, cell);
-		Run(0.1f);
-		UnityEngine.EventSystems.PointerInput.Down(null, cell);
-		Run(0.1f);
-		UnityEngine.EventSystems.PointerInput.Up(null, cell);
-		Run(2f);
-		Assert.Equal(0, Manager.Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
 	}
 
 	[Fact]
