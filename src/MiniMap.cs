@@ -315,11 +315,11 @@ public class MiniMap : MonoBehaviour
 			
 			CellType ct = cell.CellType;
 			int startXPos = boardX * MiniMapPixelSize;
-			// Board row y maps to texture row 600 - 3*y, and the block is painted downwards from
-			// there (startYPos - j). Example: y=10 gives startYPos 570, so rows 570, 569 and 568
-			// are written. With y=0 the top row would be 600, one past the texture, so only cells
-			// with y >= 1 stay inside the 360000-entry buffer.
-			int startYPos = MiniMapTextureSizeY - boardY * MiniMapPixelSize; // Just account reversed y axis.
+			// Board row y maps to texture row 599 - 3*y, and the block is painted downwards from
+			// there (startYPos - j). Example: y=10 gives startYPos 569, so rows 569, 568 and 567
+			// are written. With y=0 the top row is 599, the texture's last, so every row from 0
+			// to 199 stays inside the 360000-entry buffer.
+			int startYPos = MiniMapTextureSizeY - 1 - boardY * MiniMapPixelSize; // Just account reversed y axis.
 
 			// Cells carrying an obstacle id of 1000 or more are painted as normal floor rather
 			// than as an obstacle hole. The same threshold decides in OnObstacleWasUnlocked
@@ -562,7 +562,7 @@ public class MiniMap : MonoBehaviour
 				if(cell != null)
 				{
 					CellType ct = cell.CellType;
-					int startYPos = MiniMapTextureSizeY - y * MiniMapPixelSize; // Just account reversed y axis.
+					int startYPos = MiniMapTextureSizeY - 1 - y * MiniMapPixelSize; // Just account reversed y axis.
 
 					if(cell.Obstacleid >= 1000)
 					{
@@ -737,7 +737,7 @@ public class MiniMap : MonoBehaviour
 				if(cell != null)
 				{
 					CellType ct = cell.CellType;
-					int startYPos = MiniMapTextureSizeY - y * MiniMapPixelSize; // Just account reversed y axis.
+					int startYPos = MiniMapTextureSizeY - 1 - y * MiniMapPixelSize; // Just account reversed y axis.
 			       
                     if(cell.Obstacleid >= 1000)
                     {
@@ -1258,10 +1258,10 @@ public class MiniMap : MonoBehaviour
 	private void FormColors()
 	{
 		// This relies on enum order: CellsSprites must be indexed by the integer CellType value
-		// from CT_Empty through CT_Embelishment, and likewise TilesSprites by TileType. The
+		// from CT_Empty through CT_SpiderWeb, and likewise TilesSprites by TileType. The
 		// bottom-left 3x3 pixels of each sprite's texture become the cell colour, and the texture
 		// must be readable for GetPixel.
-		for(CellType ct = CellType.CT_Empty, last=CellType.CT_Embelishment; ct<=last; ++ct)
+		for(CellType ct = CellType.CT_Empty, last=CellType.CT_SpiderWeb; ct<=last; ++ct)
 		{
 			Texture2D tr = CellsSprites[(int)ct].texture;
 			

@@ -127,6 +127,36 @@ public class FeaturesTests : GameTest
 	}
 
 	[Fact]
+	public void TheMinimapDrawsTheAreaThatAnObstacleOpensAndAClickOnAnotherOpenedAreaMovesTheBoardThere()
+	{
+		MatchBoard board = Level(12);
+		MiniMap minimap = GameObject.Find("MiniMap").GetComponent<MiniMap>();
+		Texture2D map = minimap.AImage.overrideSprite.texture;
+		int drawn = map.GetPixels().Count(c => c == Color.black);
+		Assert.NotNull(minimap.MapNode.Find("MMObstacle_door(Clone)"));
+		Vector3 background = GameObject.Find("BoardBackground").transform.position;
+
+		UseItemOnObstacle(board, GameData.ItemType.OB_doorkey);
+		Run(2f);
+		Assert.Equal(1, board.MatchBoardData.ActiveArea);
+		Assert.True(map.GetPixels().Count(c => c == Color.black) > drawn);
+		Assert.Null(minimap.MapNode.Find("MMObstacle_door(Clone)"));
+
+		// The pointer enters the map, then presses on the centre of area 0 (3 map pixels a cell, row 0 at the top).
+		GameObject image = minimap.AImage.gameObject;
+		UnityEngine.EventSystems.PointerInput.Move(image, image.transform.position);
+		Run(0.5f);
+		FieldAreaData area = board.MatchBoardData.AreaData[0];
+		Vector2 point = image.transform.TransformPoint(area.Center.x * 3 - 300, (200 - area.Center.y) * 3 - 300, 0);
+		UnityEngine.EventSystems.PointerInput.Down(image, point);
+		UnityEngine.EventSystems.PointerInput.Up(image, point);
+		Run(3f);
+
+		Assert.Equal(0, board.MatchBoardData.ActiveArea);
+		Assert.Equal(background.y, GameObject.Find("BoardBackground").transform.position.y, 2);
+	}
+
+	[Fact]
 	public void AnObstacleThatNeedsAPuzzleOpensThePuzzleAndItsWinOpensTheArea()
 	{
 		foreach (string id in Manager.GameData.XMLtutorialsData.Keys.Where(id => id != "55"))
