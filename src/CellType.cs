@@ -1,5 +1,6 @@
 /// <summary>
-/// Kind of content in a board cell.
+/// Kind of content in a board cell. CT_Embelishment comes last: MiniMap.FormColors reads a colour for every
+/// type from CT_Empty through it.
 /// </summary>
 public enum CellType
 {
@@ -9,7 +10,6 @@ public enum CellType
     CT_ResourceVein,
     CT_TreasureChest,
     CT_Border,
-    CT_Embelishment,
     CT_DrawTileAboveCell,
     CT_ItemInRock,
     CT_Crate,
@@ -17,5 +17,6 @@ public enum CellType
     CT_SecretCaveEntrance,
     CT_IronBars,
     CT_Fog,
-    CT_SpiderWeb
+    CT_SpiderWeb,
+    CT_Embelishment
 }

@@ -1258,10 +1258,10 @@ public class MiniMap : MonoBehaviour
 	private void FormColors()
 	{
 		// This relies on enum order: CellsSprites must be indexed by the integer CellType value
-		// from CT_Empty through CT_SpiderWeb, and likewise TilesSprites by TileType. The
+		// from CT_Empty through CT_Embelishment, and likewise TilesSprites by TileType. The
 		// bottom-left 3x3 pixels of each sprite's texture become the cell colour, and the texture
 		// must be readable for GetPixel.
-		for(CellType ct = CellType.CT_Empty, last=CellType.CT_SpiderWeb; ct<=last; ++ct)
+		for(CellType ct = CellType.CT_Empty, last=CellType.CT_Embelishment; ct<=last; ++ct)
 		{
 			Texture2D tr = CellsSprites[(int)ct].texture;
 			
