@@ -124,7 +124,7 @@ public class BackgroundStrategy : IBoardStrategy
 
                 _beforeCaveBackScale = _boardBackgroundObject.transform.localScale;
 
-                float scale = Screen.width/newSprite.textureRect.width;
+                float scale = Screen.width/newSprite.textureRect.width * (board.GetCamera().orthographicSize * 200 / Screen.height);
                 _boardBackgroundObject.transform.localScale = new Vector3(scale, scale, scale);
             }
             else if (_beforeCaveBackSprite)
