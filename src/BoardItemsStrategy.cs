@@ -48,6 +48,7 @@ public class BoardItemsStrategy : IBoardStrategy
 
     private List<Cell> GenerateItemsForCells(List<GameData.ItemType> itemsSource, List<Cell> cells, Dictionary<GameData.ItemType, int> itemsNeededDict)
     {
+        itemsSource = new List<GameData.ItemType>(itemsSource);
         foreach(KeyValuePair<GameData.ItemType, int> itemInfo in _tempAddedItems)
         {
             if (itemsSource.Contains(itemInfo.Key))
@@ -242,7 +243,8 @@ public class BoardItemsStrategy : IBoardStrategy
             {
                 ProcessPlacementBatch(data);
                 board.MatchBoardData.BadgeStatistic.TotalItems++;
-                _board.MatchBoardData.AreaData[data.AreaIndex].BadgeStatistic.TotalItems++;
+                if (data.AreaIndex >= 0)
+                    _board.MatchBoardData.AreaData[data.AreaIndex].BadgeStatistic.TotalItems++;
             }
             _placingJobs.Clear();
         }
@@ -583,7 +585,8 @@ public class BoardItemsStrategy : IBoardStrategy
             }
             
             board.MatchBoardData.BadgeStatistic.CollectedItems++;
-            _board.MatchBoardData.AreaData[cell.AreaIndex].BadgeStatistic.CollectedItems++;
+            if (cell.AreaIndex >= 0)
+                _board.MatchBoardData.AreaData[cell.AreaIndex].BadgeStatistic.CollectedItems++;
             MusicManager.playSound("collect_item");
             cell.HiddenItem = GameData.ItemType.None;
             cell.UpdateItemInRock();
