@@ -89,7 +89,7 @@ public class BoardMousePowerUpState : BoardMouseStateBase
       Cell selCell = _board.GetCellOnPoint(pos+_mouseOffset);
       HighlightCells(selCell);
       // Moving off the placed cell switches to drag mode.
-      if (_powerupPlacedPos != BoardPos.Zero && _powerupPlacedPos != selCell.BoardPos)
+      if (selCell != null && _powerupPlacedPos != BoardPos.Zero && _powerupPlacedPos != selCell.BoardPos)
       {
          _board.IsPowerupDragging = true;
           EventData evData = new EventData("OnUpdateMatch3Cursor");
