@@ -49,9 +49,9 @@ public class CaveMeter : MonoBehaviour
     {
         Vector3 targetPosition = Marker.transform.localPosition;
         
-        // Percent 0 puts the marker at StartMarkerY and 1 at BottomCavePositionY; EndMarkerY is
-        // not used here. Lerp clamps, so values outside 0..1 stop at the ends.
-        targetPosition.y = Mathf.Lerp(StartMarkerY, BottomCavePositionY, percent);
+        // Percent 0 puts the marker at StartMarkerY and 1 at EndMarkerY.
+        // Lerp clamps, so values outside 0..1 stop at the ends.
+        targetPosition.y = Mathf.Lerp(StartMarkerY, EndMarkerY, percent);
 
         // Any running tween is cancelled first so an older move cannot overwrite this position.
         LeanTween.cancel(Marker);
