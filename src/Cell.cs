@@ -752,11 +752,13 @@ public class Cell : MonoBehaviour
                 ChipGameObject.transform.localPosition = ChipTremble.Offset;
             }
 
-            // ChipGameObject is not null-checked here. The chip object must still exist when the
-            // tremble finishes.
+            // The chip object may already be gone when the tremble finishes.
             if (ChipTremble.IsDone())
             {
-                ChipGameObject.transform.localPosition = Vector3.zero;
+                if (ChipGameObject != null)
+                {
+                    ChipGameObject.transform.localPosition = Vector3.zero;
+                }
                 ChipTremble = null;
             }
         }
@@ -1212,12 +1214,8 @@ public class Cell : MonoBehaviour
             }
         }
 
-        // Visuals are refreshed only for visible cells. Hidden ones keep their objects inactive,
-        // as set by the update methods.
-        if (Visible)
-        {
-            UpdateVisible(false);
-        }
+        // Visuals are refreshed for every cell, so hidden ones also switch their objects off.
+        UpdateVisible(false);
 
         return iitr;
     }
