@@ -40,8 +40,7 @@ public class Character : MonoBehaviour
 			if (m_PortraitsNames[i] == name) {
 				return i;
 			}
-		// -1 means not found; ChangePortrait skips a negative id, but SetPortraitForce and
-		// ShowCharacter index with it.
+		// -1 means not found; ChangePortrait, SetPortraitForce and ShowCharacter skip a negative id.
 		return -1;
 	}
 
@@ -52,7 +51,7 @@ public class Character : MonoBehaviour
 			// A duration of 0 makes the alpha change immediate.
 			m_Portraits[i].CrossFadeAlpha(0f, 0f, false);
 		}
-		if (!hide) {
+		if (!hide && m_currentPortraitId >= 0) {
 			m_Portraits[m_currentPortraitId].CrossFadeAlpha(1f, 0f, false);
 		}
 	}
@@ -130,7 +129,9 @@ public class Character : MonoBehaviour
 
 	public void ShowCharacter()
 	{	
-		m_Portraits[m_currentPortraitId].CrossFadeAlpha(1f, CHANGE_SPEED, false);
+		if (m_currentPortraitId >= 0) {
+			m_Portraits[m_currentPortraitId].CrossFadeAlpha(1f, CHANGE_SPEED, false);
+		}
 	}
 
 	/// <summary>
