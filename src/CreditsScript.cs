@@ -62,6 +62,7 @@ public class CreditsScript : MonoBehaviour {
 		if (!Locked)
 		{
 			Locked = true;
+			CancelInvoke("CloseCreditsFull");
 			Singleton<GameManager>.Instance.GameFlow.TransitToScene(UIConsts.SCENE_ID.MAINMENU);
 		}
 	}
