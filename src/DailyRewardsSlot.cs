@@ -248,7 +248,7 @@ public class DailyRewardsSlot : MonoBehaviour
         var go = Resources.Load("Prefabs/UI/match_3_main_menu/ResourcePotPopup", typeof(GameObject)) as GameObject;
         var clone = Instantiate(go, Vector3.zero, Quaternion.identity);
         clone.transform.SetParent(this.transform, false);
-        clone.transform.localPosition = this.transform.position;
+        clone.transform.position = this.transform.position;
         // Called after the reward switch, so for power-ups Icon.sprite already shows the picked
         // type.
         clone.GetComponent<ResourcePotPopup>().StartAnimation(Icon.sprite.name, dailyReward.Amount);
