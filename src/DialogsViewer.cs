@@ -82,9 +82,12 @@ public class DialogsViewer : MonoBehaviour
 		if (_dialoguesToShow.Count > 0) {
 			string nextDialog = _dialoguesToShow[0];
 			_dialoguesToShow.RemoveAt(0);
-			ShowDialog(nextDialog);
+			if (!ShowDialog(nextDialog)) {
+				TryShowNextDialogue();
+			}
 		} else {
 			_isShowing = false;
+			HideHaze();
 			// With no end handler the map zoom-out is skipped too.
 			if (OnEndDialogs != null) {
 				OnEndDialogs(_lastDialogName);
