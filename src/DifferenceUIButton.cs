@@ -17,6 +17,7 @@ public class DifferenceUIButton : MonoBehaviour, ISelectHandler, IDeselectHandle
 	private int CascadeLevel = 2;
 	
 	private bool _active = true;
+	private Coroutine _fade;
 	void Awake () {
 		_image = GetComponent<Image>();
 		_btn = GetComponent<Button>();
@@ -73,12 +74,15 @@ public class DifferenceUIButton : MonoBehaviour, ISelectHandler, IDeselectHandle
         _active = false;
         // Only the visible copy fades out, over 0.25 s.
         if (!_invisible) {
-            StartCoroutine(FadeItemTo(0.0f, 0.25f));
+            _fade = StartCoroutine(FadeItemTo(0.0f, 0.25f));
         }
     }
 
     public void ShowItemForce() {
-        StopCoroutine("FadeItemTo");
+        if (_fade != null) {
+            StopCoroutine(_fade);
+            _fade = null;
+        }
         if (!_invisible) {
 		    var c = new Color(1, 1, 1, 1);
             _image.color = c;
