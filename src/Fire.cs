@@ -50,6 +50,11 @@ public class Fire : PowerUpsBase
                 }
             }
         }
+
+        if (_newlySpreadedCells.Count == 0)
+        {
+            SetComplete();
+        }
     }
 
     public override void End()
