@@ -77,7 +77,10 @@ public static class GZipHelper
             using (Ionic.Zlib.GZipStream gzipStream = new Ionic.Zlib.GZipStream(memoryStream, Ionic.Zlib.CompressionMode.Decompress))
             {
                 // Read data
-                gzipStream.Read(buffer, 0, buffer.Length);
+                int offset = 0;
+                int read;
+                while (offset < buffer.Length && (read = gzipStream.Read(buffer, offset, buffer.Length - offset)) > 0)
+                    offset += read;
             }
             // Return decompressed text
             return Encoding.UTF8.GetString(buffer);
