@@ -5,6 +5,7 @@ using System.Xml;
 using System;
 using System.Xml.Serialization;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Holds all static game data read from bundled XML and built-in tables. Every collection is built
@@ -379,12 +380,12 @@ public class GameData
             ShopItemData item = new ShopItemData();
             item.Id = shopItemKey;
             // All of these attributes are required except bestdeal, and a missing one throws.
-            // Parsing uses the current culture, so a decimal cost such as "0.99" depends on the
-            // device locale.
+            // The cost is parsed with the invariant culture, so a decimal cost such as "0.99"
+            // does not depend on the device locale.
             item.Amount = int.Parse(itemNode.Attributes["amount"].Value);
             item.Tab = int.Parse(itemNode.Attributes["tab"].Value);
             item.CostType = itemNode.Attributes["costtype"].Value;
-            item.Cost = float.Parse(itemNode.Attributes["cost"].Value);
+            item.Cost = float.Parse(itemNode.Attributes["cost"].Value, CultureInfo.InvariantCulture);
             // The mere presence of bestdeal marks the deal, whatever its value.
             item.BestDeal = (itemNode.Attributes["bestdeal"]!=null);
             item.Stone = int.Parse(itemNode.Attributes["stone"].Value);
@@ -451,7 +452,7 @@ public class GameData
             }
             foreach ( XmlNode speechNode in node.ChildNodes ) {
                 if(speechNode.Attributes["delay"] != null) {
-                    XMLIntroOutroData[name].Add(float.Parse(speechNode.Attributes["delay"].Value));
+                    XMLIntroOutroData[name].Add(float.Parse(speechNode.Attributes["delay"].Value, CultureInfo.InvariantCulture));
                 } else {
                     // A subtitle with no delay attribute gets a default delay of 2.
                     XMLIntroOutroData[name].Add(2);
@@ -470,8 +471,8 @@ public class GameData
             TutorialData item = new TutorialData();
             item.Id = itemNode.Attributes["id"].Value;
             item.Type = itemNode.Attributes["type"].Value;
-            item.X = float.Parse(itemNode.Attributes["x"].Value);
-            item.Y = float.Parse(itemNode.Attributes["y"].Value);
+            item.X = float.Parse(itemNode.Attributes["x"].Value, CultureInfo.InvariantCulture);
+            item.Y = float.Parse(itemNode.Attributes["y"].Value, CultureInfo.InvariantCulture);
             // Every attribute is required. isarrow is true only for lowercase "true".
             item.IsArrow = itemNode.Attributes["isarrow"].Value=="true";
             item.Align = itemNode.Attributes["align"].Value;
@@ -491,7 +492,7 @@ public class GameData
             FakePointsData item = new FakePointsData();
             item.Percentages = new List<float>();
             foreach ( XmlNode innerNode in itemNode.ChildNodes ) {
-                item.Percentages.Add(float.Parse(innerNode.Attributes["perc"].Value));
+                item.Percentages.Add(float.Parse(innerNode.Attributes["perc"].Value, CultureInfo.InvariantCulture));
             }
             XMLfakePointsData.Add(item);
         }
