@@ -108,6 +108,10 @@ public class GearsBoard : MinigameBase {
 	public void ClearAll()
 	{
 		_gears.Clear();
+		_gearsPool.Clear();
+		_pinsPool.Clear();
+		_pins.Clear();
+		_pins2.Clear();
 		RemoveChilderInGameObject(GearsContainer);
 	}
 	
@@ -149,7 +153,7 @@ public class GearsBoard : MinigameBase {
 			for (int i = 0; i < GearsContainer.transform.childCount; i++)
 			{
 				var go = GearsContainer.transform.GetChild(i).gameObject;
-				if (go.name == "extra")
+				if (go.name == "extra" && go.activeSelf)
 				{
 					LevelData.ExtraPins.Add(go.transform.localPosition);
 				}
@@ -200,6 +204,13 @@ public class GearsBoard : MinigameBase {
         }
         _pins.Clear();
         
+		for (int i = 0; i < GearsContainer.transform.childCount; i++)
+		{
+			var child = GearsContainer.transform.GetChild(i);
+			if (child.name == "pin" && child.gameObject.activeSelf)
+				PinToPool(child);
+		}
+		
 		for (int i = 0; i < _gears.Count; i++)
 		{
 			_gearsPool.Add(_gears[i]);
