@@ -37,6 +37,10 @@ public class GetCellAction : ZAction
 	{
 		Init ();
 		
+		if (aCell.Count > 0)
+		{
+			BoardArea = aCell[0].AreaIndex;
+		}
 		_board = board;
 		_cells.AddRange (aCell);
 		_showEffect = showEffect;
