@@ -103,6 +103,7 @@ public class IntroOutroKeeper : MonoBehaviour
 						}
 						else
 						{
+							LeanTween.cancel(SkipButton.gameObject);
 							transform.parent.SendMessage("OnIntroOutroCompleted");
 						}
 					}
