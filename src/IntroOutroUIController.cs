@@ -24,7 +24,12 @@ public class IntroOutroUIController : BaseUIController
 		base.ReInit();
 		GameObject introOutroScreen = transform.Find("IntroOutroScreen").gameObject;
 		_keeper = introOutroScreen.GetComponent<IntroOutroKeeper>();
-		_group = gameObject.AddComponent<CanvasGroup>();
+		_group = gameObject.GetComponent<CanvasGroup>();
+		if (_group == null)
+		{
+			_group = gameObject.AddComponent<CanvasGroup>();
+		}
+		_group.alpha = 1.0f;
 	}
 
 	public override void Show()
