@@ -116,6 +116,7 @@ public class InvisiblePaintingFieldSlot : InvisiblePaintingSlot
 	private void SetChecked(bool isChecked)
 	{
 		Checked = isChecked;
+		LeanTween.cancel(Checkmark);
 		if (isChecked)
 		{
 			Checkmark.transform.localScale = new Vector3(0f, 0f, 0f);
