@@ -217,7 +217,7 @@ public class ItemInRockStrategy: IBoardStrategy
 	// Проверяет, не взяты ли руны в руку если взяты, то разбивает соответствующие камни.
 	private void CheckRunes(MatchBoard board)
 	{
-		foreach(var rune in _itemsInRock)
+		foreach(var rune in new List<Cell>(_itemsInRock))
 		  if (rune.CellType == CellType.CT_ItemInRock)
 			{
 			  bool bHasRock = false;
@@ -237,9 +237,8 @@ public class ItemInRockStrategy: IBoardStrategy
 				{
 					board.MatchBoardData.BadgeStatistic.ItemsInStonesCollected++;
 					board.MatchBoardData.AreaData[rune.AreaIndex].BadgeStatistic.ItemsInStonesCollected++;
-					// Removing from the list being enumerated is only safe because of the break
-					// right after it, so each call collects at most one item; dropping the break
-					// makes the next iteration throw.
+					// The loop enumerates a copy of the list, so removing here is safe and every
+					// freed item is collected in the same call.
 					_itemsInRock.Remove(rune);
 					// The lambda captures this rune; the action runs through _actionWorker, which
 					// only advances in Update.
@@ -250,7 +249,7 @@ public class ItemInRockStrategy: IBoardStrategy
 					rune.CellType = CellType.CT_Normal;
 					rune.ChipType = ChipType.None;
 					rune.Enabled = true;
-					break;
+					continue;
 				}
 			}
 	}
