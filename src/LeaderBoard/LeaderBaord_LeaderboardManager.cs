@@ -108,6 +108,7 @@ namespace LeaderBoard
 			EventData eventData = new EventData(LeaderboardManager.APP42_ERROR);
 			eventData.Data = new Dictionary<string, object>();
 			eventData.Data.Add("data", exception);
+			eventData.Data.Add("byGroup", true);
 			GameManager.Instance.EventManager.CallOnLeaderboardEvent(eventData);
 		}
 
@@ -209,8 +210,10 @@ namespace LeaderBoard
 						createGame (currentLevel);
 					}
 				}
-				// Every error ends with a refresh of the friends' ranking for the current level.
-				getLeaderboardPositionByGroup( currentLevel);
+				// Every error, except one from the friends' ranking request itself, ends with a
+				// refresh of the friends' ranking for the current level.
+				if (!e.Data.ContainsKey("byGroup"))
+					getLeaderboardPositionByGroup( currentLevel);
 
 			} else {
 				switch (type) 
