@@ -21,7 +21,7 @@ public class LevelsListGUI : MonoBehaviour
       do
       {
          // D2 pads to two digits: 7 gives "07", while 100 stays "100".
-         levelText = Resources.Load<TextAsset>("Levels\\MV_R" + counter.ToString("D2"));
+         levelText = Resources.Load<TextAsset>("Levels/MV_R" + counter.ToString("D2"));
          if(levelText != null)
          {
             GameObject go = new GameObject();
