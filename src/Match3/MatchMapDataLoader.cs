@@ -44,8 +44,10 @@ namespace Match3 {
         void OnMapLoaded(X_UniTMX.Map map)
         {
             LevelType = BoardType.Normal;
-            // The map must have a "scores" property; with no asset, map is null and this line
-            // throws.
+            // With no map there are no scores to report, so the callback is not invoked.
+            if (map == null)
+                return;
+            // The map must have a "scores" property.
             Scores = new ScoresData(map.GetPropertyAsInt("scores"));
 
             if (map.HasProperty("fewestmoves"))
