@@ -502,7 +502,7 @@ public class MatchBoard : ZActionWorker
 		bool isExistsBattle = false;
 		bool isBattleFinished = false;
 		isExistsBattle = (MatchBoardData.ActiveAreaData.BattleData != null || MatchBoardData.ActiveAreaData.BoardType == BoardType.Battle);
-		isBattleFinished = isExistsBattle && MatchBoardData.ActiveAreaData.BattleData.Finished;
+		isBattleFinished = isExistsBattle && MatchBoardData.ActiveAreaData.BattleData != null && MatchBoardData.ActiveAreaData.BattleData.Finished;
 		
 		// The "board cleared" notice is for the current area only. It is skipped when the whole
 		// level is cleared, because that case is handled by the finish below.
