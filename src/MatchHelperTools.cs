@@ -137,9 +137,11 @@ public class MatchHelperTools : MonoBehaviour
     return false;
   }
 
+  private static readonly System.Random sharedRandom = new System.Random();
+
   public static bool GetChance(int percent)
   {
-     System.Random rnd = new System.Random();
+     System.Random rnd = sharedRandom;
      // Dividing by 100.0 avoids integer division. NextDouble is below 1, so 100 always succeeds,
      // and 0 or less never does.
      double num = percent/100.0; 
