@@ -57,6 +57,7 @@ public class NewCellAction : ZAction
 		
 		//prepare objects to alpha animation
 		List <SpriteRenderer> sprites = new List<SpriteRenderer>();
+		SpriteRenderer ownSprite = _startPiecesAppearing ? _cell.ChipGameObject.GetComponent<SpriteRenderer>() : null;
 		// Child sprites go fully transparent first, then fade in with the move.
 		Color defClr = new Color(1,1,1,0);
 		foreach (Transform child in _cell.ChipGameObject.transform) {
@@ -73,6 +74,11 @@ public class NewCellAction : ZAction
 			Color clr = new Color(1,1,1,val);
 			for (int i = 0; i < sprites.Count; i++) {
 				sprites[i].color = clr;
+			}
+			if (ownSprite != null) {
+				Color ownClr = ownSprite.color;
+				ownClr.a = val;
+				ownSprite.color = ownClr;
 			}
 		});
 		
