@@ -180,6 +180,8 @@ public class NewUserWindowUIController : BaseUIController {
         string name = AInputField.text;
         string customCursorName = Singleton<GameManager>.Instance.Settings.User.CustomCursorName;
         bool customCursor = Singleton<GameManager>.Instance.Settings.User.CustomCursor;
+        Singleton<GameManager>.Instance.Settings.SetCustomCursorName(_prevUserCursorName);
+        Singleton<GameManager>.Instance.Settings.SetCustomCursor(_prevUserCursor);
 		Singleton<GameManager>.Instance.Settings.AddUser(name);
         Singleton<GameManager>.Instance.Settings.ChangeUser(name);
         Singleton<GameManager>.Instance.Settings.SetCustomCursorName(customCursorName);
