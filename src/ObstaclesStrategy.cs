@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using TObject.Shared;
@@ -143,10 +144,10 @@ public class ObstaclesStrategy : IBoardStrategy
 								ObstaclesParticlesData pcd;
 								string[] par2 = par1i.Split(new char[]{' '});
 								pcd.Name = par2[0];
-								pcd.X = float.Parse(par2[1]);
-								pcd.Y = float.Parse(par2[2]);
-								pcd.Xf = float.Parse(par2[4]);
-								pcd.Yf = float.Parse(par2[5]);
+								pcd.X = float.Parse(par2[1], CultureInfo.InvariantCulture);
+								pcd.Y = float.Parse(par2[2], CultureInfo.InvariantCulture);
+								pcd.Xf = float.Parse(par2[4], CultureInfo.InvariantCulture);
+								pcd.Yf = float.Parse(par2[5], CultureInfo.InvariantCulture);
 								// Flag "u" marks an effect for the unlocked state only, "l" for
 								// the locked state only, and any other value for both.
 								pcd.Locked = (par2[3] != "u");
@@ -179,7 +180,7 @@ public class ObstaclesStrategy : IBoardStrategy
                         obstacle.ConnectedAreas.Add(cell.AreaIndex);
                         // Keeps the lowest area index that is not the obstacle's own id. The first
                         // area seen always replaces the -1 start value.
-                        if ((cell.AreaIndex < obstacle.UnlockedFromArea && cell.AreaIndex != obstacle.Id) || obstacle.UnlockedFromArea == -1) {
+                        if ((cell.AreaIndex != obstacle.Id && (cell.AreaIndex < obstacle.UnlockedFromArea || obstacle.UnlockedFromArea == obstacle.Id)) || obstacle.UnlockedFromArea == -1) {
                             obstacle.UnlockedFromArea = cell.AreaIndex;
                         }
                     }
@@ -859,9 +860,9 @@ public class ObstaclesStrategy : IBoardStrategy
                 if (obstacleData.Type != "portal") {
                     List<int> spawnAreas = new List<int>();
                     spawnAreas.AddRange( obstacleData.ConnectedAreas );
-                    // Remove drops only the first occurrence of the active area. ConnectedAreas
-                    // gets one entry per cell, so the active area can still remain in the list.
-                    spawnAreas.Remove(board.MatchBoardData.ActiveArea);
+                    // RemoveAll drops every occurrence of the active area, since ConnectedAreas
+                    // gets one entry per cell.
+                    spawnAreas.RemoveAll(a => a == board.MatchBoardData.ActiveArea);
 
                     if (spawnAreas.Count > 0) {
                         // The camera goes to the first remaining connected area. The order comes
@@ -1227,8 +1228,10 @@ public class ObstaclesStrategy : IBoardStrategy
 		}
 
 		_lockedBlinkTimer = 0;
-		LeanTween.cancel (unlockData.LockedButton);
-        LeanTween.alpha(unlockData.LockedButton, 0, 0.2f).setDestroyOnComplete(true);
+		if (unlockData.LockedButton != null) {
+			LeanTween.cancel (unlockData.LockedButton);
+			LeanTween.alpha(unlockData.LockedButton, 0, 0.2f).setDestroyOnComplete(true);
+		}
         
         string item = unlockData.Item;
         GameData.ItemType it = GameData.GetInventoryItemFromString(item);
