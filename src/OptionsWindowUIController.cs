@@ -164,11 +164,11 @@ public class OptionsWindowUIController : BaseUIController
 
     private void Refill()
     {
-        // Only the match3 scene offers Quit; Restart is hidden everywhere else but left as it was
-        // in match3.
+        // Only the match3 scene offers Quit and Restart; both are hidden everywhere else.
         if (_currentScene == "match3")
         {
             ButtonQuit.SetActive(true);
+            ButtonRestart.SetActive(true);
             ButtonCredits.SetActive(false);
             ButtonFacebook.SetActive(false);
         }
