@@ -13,6 +13,8 @@ public class PotionMixingBoard : MinigameBase
 
 	private PotionMixingFlask _selectedFlask;
 
+	private bool _winReported;
+
 	public PotionMixingLevelData[] PotionMixingLevels;
 
 	void Start()
@@ -39,6 +41,7 @@ public class PotionMixingBoard : MinigameBase
 	public void ReloadFromData()
 	{
 		FinalFlaskTop.fillAmount = 0;
+		_winReported = false;
 		if (LevelData != null)
 		{
 			_selectedFlask = null;
@@ -90,7 +93,11 @@ public class PotionMixingBoard : MinigameBase
 			FinalFlaskTop.fillAmount = val;
 		}).setOnComplete(()=>
 		{
-			OnWinMinigame();
+			if (!_winReported)
+			{
+				_winReported = true;
+				OnWinMinigame();
+			}
 		});
 	}	
 
@@ -108,7 +115,8 @@ public class PotionMixingBoard : MinigameBase
 		_skipped = true;
 		MinigameBase._completed = true;
 		PlayFinalAnimation();
-		// The win is reported immediately; the delayed final fill will call it again.
+		// The win is reported immediately; the delayed final fill does not report it again.
+		_winReported = true;
 		OnWinMinigame();
 	}
 	
