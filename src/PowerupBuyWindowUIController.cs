@@ -38,6 +38,7 @@ public class PowerupBuyWindowUIController : BaseUIController
         
         _powerupType = (GameData.PowerUpType)e.Data["powerup"];
         _resurrectPatch.SetActive(false);
+        _fromScreen = null;
         
         if (e.Data.TryGetValue("fromScreen", out var fromScreenObj)) {
             _fromScreen = (string)fromScreenObj;
