@@ -88,7 +88,7 @@ public class ResourceVeinStrategy : IBoardStrategy
 									//hack for Jungla veins
 									foreach(Cell temp in vein.Cells)
 									{
-										if(temp.AreaIndex != -1)
+										if(temp != null && temp.AreaIndex != -1)
 										{
 											areaIndex = temp.AreaIndex;
 											break;
@@ -101,6 +101,10 @@ public class ResourceVeinStrategy : IBoardStrategy
 
 								foreach(Cell temp in vein.Cells)
 								{
+									if(temp == null)
+									{
+										continue;
+									}
 									temp.Visible = vis;
 										if(temp.CellGameObject != null)
 										{
@@ -151,7 +155,7 @@ public class ResourceVeinStrategy : IBoardStrategy
 		if (cellToTest) {
 			foreach (ResourceVein vein in _veins) {
 				foreach (Cell c in vein.Cells) {
-					if (c.BoardPos == cellToTest.BoardPos) {
+					if (c != null && c.BoardPos == cellToTest.BoardPos) {
 						return vein;
 					}
 				}
@@ -262,6 +266,10 @@ public class ResourceVeinStrategy : IBoardStrategy
 	private void SwapVeinFixedTexture(ResourceVein vein)
 	{
 		foreach (Cell c in vein.Cells) {
+			if(c == null)
+			{
+				continue;
+			}
 			if(c.CellGameObject != null)
 			{
 				c.CellGameObject.SetActive(false);
@@ -315,7 +323,7 @@ public class ResourceVeinStrategy : IBoardStrategy
 	private bool IsCellConnectedToVein(ResourceVein vein, Cell cell)
 	{
 		foreach (Cell c in vein.Cells) {
-			if(!c.TileAttributes.ContainsAttr(CellAttribute.CA_RV_Accessible))
+			if(c != null && !c.TileAttributes.ContainsAttr(CellAttribute.CA_RV_Accessible))
 			{
 				BoardPos offset = c.BoardPos - cell.BoardPos;
 				if((Mathf.Abs(offset.x) == 1 && Mathf.Abs(offset.y) == 0)
@@ -347,7 +355,7 @@ public class ResourceVeinStrategy : IBoardStrategy
 					offset = Vector3.zero;
 				}
 				foreach (Cell c in vein.Cells) {
-					if(c.CellGameObject != null)
+					if(c != null && c.CellGameObject != null)
 					{
 						c.CellGameObject.transform.localPosition = offset;
 					}
