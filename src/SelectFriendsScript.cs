@@ -143,18 +143,18 @@ public class SelectFriendsScript : MonoBehaviour
 
         int childs = AllGridLayout.childCount;
         GameObject dstr = null;
-        // Destroy is deferred to end of frame, so child 0 is still the same object each pass; the
-        // count is cached before the loop for that reason.
+        // Destroy is deferred to end of frame, so children keep their indices during the loop;
+        // each child is taken by index.
         for(int i = 0; i < childs; i++)
         {
-            dstr = AllGridLayout.GetChild(0).gameObject;
+            dstr = AllGridLayout.GetChild(i).gameObject;
             GameObject.DestroyObject(dstr);
         }
 
         childs = FriendGridLayout.childCount;
         for(int i =0; i < childs; i++)
         {
-            dstr = FriendGridLayout.GetChild(0).gameObject;
+            dstr = FriendGridLayout.GetChild(i).gameObject;
             GameObject.DestroyObject(dstr);
         }
 
