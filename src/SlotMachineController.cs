@@ -333,7 +333,7 @@ public class SlotMachineController : MonoBehaviour {
         {
             int multiplier = 1;
             // A triple Seven becomes a random reward from 0..3; case 2 has no arm, so that result
-            // gives no popup and isPlay stays true.
+            // gives no popup and the machine is simply unlocked again.
             if (keysList[0] == 4) keysList[0] = UnityEngine.Random.Range(0, 4);
 
             switch (keysList[0])
@@ -347,6 +347,9 @@ public class SlotMachineController : MonoBehaviour {
                     break;
                 case 3: // powerups
                     AddRandomPowerUp(multiplier * 5);
+                    break;
+                default:
+                    OnClosePopup();
                     break;
             }
         }
@@ -370,6 +373,9 @@ public class SlotMachineController : MonoBehaviour {
                     break;
                 case 3: // powerups
                     AddRandomPowerUp(1);
+                    break;
+                default:
+                    OnClosePopup();
                     break;
 
             }
