@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -115,8 +116,8 @@ public class SpellcastingBoard : MinigameBase {
             // Each entry is "spriteIndex width height" separated by single spaces; fewer than
             // three fields or unparsable numbers throw.
             var fakeSymbol = new List<string>(LevelData.FakeSymbols[i].Split(' '));
-            var width = float.Parse(fakeSymbol[1]);
-            var height = float.Parse(fakeSymbol[2]);
+            var width = float.Parse(fakeSymbol[1], CultureInfo.InvariantCulture);
+            var height = float.Parse(fakeSymbol[2], CultureInfo.InvariantCulture);
             // Must not hold more entries than StoneImages, since each entry takes the stone of the
             // same index.
             StoneImages[i].transform.localScale = new Vector3(width, height, 1f);
@@ -193,7 +194,7 @@ public class SpellcastingBoard : MinigameBase {
         knot.Checked = true;
         // Ordered checking needs a change of knot; re-entering the same knot neither advances nor
         // fails the path.
-        if (t1 != null && t1 != knot && LevelData.IsExactPath) {
+        if (t1 != knot && LevelData.IsExactPath) {
             _lastEnteredKnot.Checked = true;
             if (LevelData.IsExactPath) {
                 if (_isCorrect) {
