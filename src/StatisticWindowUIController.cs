@@ -393,7 +393,7 @@ public class StatisticWindowUIController : BaseUIController
         yield return new WaitForSeconds(0.5f);
         _inventoryItemsForSale = new UserData.DictInventoryItems();
         _totalItemsValue = 0;
-        foreach (KeyValuePair<ItemType, int> kvp in Singleton<GameManager>.Instance.Player.InventoryItems)
+        foreach (KeyValuePair<ItemType, int> kvp in new List<KeyValuePair<ItemType, int>>(Singleton<GameManager>.Instance.Player.InventoryItems))
         {
             // Every sellable item with a positive count is sold automatically: its value goes into
             // the total and its inventory count is set to zero. The sold list is passed later to
