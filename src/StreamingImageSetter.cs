@@ -24,17 +24,17 @@ public class StreamingImageSetter : MonoBehaviour
             AImage = transform.GetComponent<Image>();
         }
 
-        // Loads from StreamingAssets with a file URL. Path and extension are joined exactly as
-        // given, so the extension must include its dot.
-        string url = "file://" + Application.streamingAssetsPath + "/" + Path + Extenshion;
+        // Loads from StreamingAssets with a file URL, unless the platform path already carries a scheme.
+        // Path and extension are joined exactly as given, so the extension must include its dot.
+        string url = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/" + Path + Extenshion;
 
         WWW www = new WWW(url);
 
         yield return www;
 
-        // The pivot is given in pixels, but Sprite.Create expects it normalised from 0 to 1.
-        // Setting it to half the width and height puts it well outside the sprite.
-        AImage.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(www.texture.width / 2, www.texture.height / 2));
+        // The pivot is normalised from 0 to 1, as Sprite.Create expects.
+        // Setting it to half on each axis puts it at the centre of the sprite.
+        AImage.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
 
         if (SetNativeSize)
         {
