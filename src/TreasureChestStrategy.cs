@@ -244,8 +244,8 @@ public class TreasureChestStrategy : IBoardStrategy
         if (chest != null)
         {
             _board.SetBoardValue(BoardValueType.BVT_UnlockTreasureChest, chest.Id, 0.0f, BoardPos.Zero);
-            // The key is taken from the silver inventory count whatever the chest type.
-            Singleton<GameManager>.Instance.Player.InventoryItems[GameData.ItemType.silver_treasure_chest_key]--;
+            // The key is taken from the inventory count matching the chest type.
+            Singleton<GameManager>.Instance.Player.InventoryItems[chest.Type == TreasureChestType.TCT_ItemGold ? GameData.ItemType.gold_treasure_chest_key : GameData.ItemType.silver_treasure_chest_key]--;
         }
     }
     
