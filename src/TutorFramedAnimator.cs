@@ -28,6 +28,8 @@ public class TutorFramedAnimator : MonoBehaviour
     public IEnumerator AnimateCoroutine()
     {
         int frameId = 0;
+        if (Frames.Count == 0)
+            yield break;
         while (frameId < Frames.Count)
         {
             _image.sprite = Frames[frameId];
@@ -35,7 +37,7 @@ public class TutorFramedAnimator : MonoBehaviour
             yield return new WaitForSeconds(FRAME_TIME);
             frameId++;
         }
-        // Loops by restarting; Frames must be non-empty, else this recurses without yielding.
+        // Loops by restarting; an empty Frames list ends the animation instead.
         Animate();
     }
 
