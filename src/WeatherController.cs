@@ -91,7 +91,7 @@ public class WeatherController : MonoBehaviour
         {
             DefaultObjects.SetActive(true);
             StartCoroutine("PlayFogSoundsCoroutine");
-            StopCoroutine("PlayFogSoundCoroutine");
+            StartCoroutine("PlayFogSoundCoroutine");
         }
     }
 
@@ -115,6 +115,7 @@ public class WeatherController : MonoBehaviour
         {
             DefaultObjects.SetActive(true);
             StartCoroutine("PlayHeavyRainSoundCoroutine");
+            StartCoroutine("PlayHeavyRainSoundsCoroutine");
             StartCoroutine("PlayLightningsCoroutine");
         }
     }
