@@ -200,7 +200,7 @@ public class EconomyTests : GameTest
 			Host.Program.Execute("up 10 10");
 			Run(1f);
 		}
-		Assert.True(checkedSpins > 1);
+		Assert.Equal(8, checkedSpins);
 	}
 
 	[Fact]

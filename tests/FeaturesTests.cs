@@ -200,6 +200,23 @@ public class FeaturesTests : GameTest
 	}
 
 	[Fact]
+	public void AGoldChestTakesAGoldKey()
+	{
+		MatchBoard board = Level(5);
+		board.MatchBoardData.TreasureChestsData[0].Type = TreasureChestType.TCT_ItemGold;
+		Manager.Player.AddItem(GameData.ItemType.silver_treasure_chest_key, 1);
+		Manager.Player.AddItem(GameData.ItemType.gold_treasure_chest_key, 1);
+
+		Hover(board, board.GetCell(4, 4));
+		UnityEngine.EventSystems.PointerInput.Click(GameObject.Find("TCButtonOk"));
+		Run(6f);
+
+		Assert.True(board.MatchBoardData.TreasureChestsData[0].IsOpened);
+		Assert.Equal(0, Manager.Player.GetItemsCount(GameData.ItemType.gold_treasure_chest_key));
+		Assert.Equal(1, Manager.Player.GetItemsCount(GameData.ItemType.silver_treasure_chest_key));
+	}
+
+	[Fact]
 	public void MatchesBesideAResourceVeinPayGoldUntilItIsEmpty()
 	{
 		MatchBoard board = Level(3);
@@ -341,6 +358,14 @@ public class FeaturesTests : GameTest
 		Run(6f);
 		Assert.Equal(CellType.CT_Normal, board.GetCell(0, 0).CellType);
 		Assert.Equal(CellType.CT_Normal, board.GetCell(8, 0).CellType);
+
+		// A fire with no ice left on the board still ends.
+		EventData e = new EventData("OnUsePowerupAfterItemAnimEvent");
+		e.Data["instaPowerupItem"] = GameData.GetStringFromInventoryItem(GameData.ItemType.Insta_fire);
+		Manager.EventManager.CallOnUsePowerupAfterItemAnimEvent(e);
+		Run(2f);
+		Assert.Empty(board.PowerUpWorker.GetAAction());
+		Assert.False(board.MatchBoardData.IsPowerupWorks);
 	}
 
 	[Fact]

@@ -204,6 +204,11 @@ public class MinigamesTests : GameTest
 		Pour(2, 1);
 		Run(4f);
 		Assert.Equal(1, _receiver.Wins);
+
+		_board.ReloadFromData(0);
+		_board.SkipMinigame();
+		Run(4f);
+		Assert.Equal(2, _receiver.Wins);
 	}
 
 	[Fact]

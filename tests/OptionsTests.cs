@@ -153,7 +153,9 @@ public class OptionsTests : GameTest
 	public void QuitInALevelAsksThenSavesTheLevelAndGoesToTheMainMenu()
 	{
 		Level(1);
-		Click(Options().gameObject, "ButtonQuit");
+		Transform options = Options();
+		Assert.True(HelperFunctions.GetChildGameObject(options.gameObject, "ButtonRestart").activeSelf);
+		Click(options.gameObject, "ButtonQuit");
 		Assert.Contains(Form(UIConsts.FORM_ID.CONFIRM_WINDOW).GetComponentsInChildren<Text>(), t => t.text == Localer.GetText("confirm_quit"));
 		Click(Form(UIConsts.FORM_ID.CONFIRM_WINDOW), "ButtonYes");
 		Run(2f);
