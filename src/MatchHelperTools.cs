@@ -141,10 +141,9 @@ public class MatchHelperTools : MonoBehaviour
 
   public static bool GetChance(int percent)
   {
-     System.Random rnd = sharedRandom;
      // Dividing by 100.0 avoids integer division. NextDouble is below 1, so 100 always succeeds,
      // and 0 or less never does.
      double num = percent/100.0; 
-     return rnd.NextDouble() < num;
+     return sharedRandom.NextDouble() < num;
   }
 }
