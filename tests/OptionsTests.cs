@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The options window and the rest of issue 14 through the game's own code in the host's scenes: volumes,
+/// The options window and what it reaches, through the game's own code in the host's scenes: volumes,
 /// display and game preferences kept in the profile, the custom cursor and its trophy, credits, more games, help,
 /// the exit window, cheats, the castle's weather and the time bomb's check.
 /// </summary>
