@@ -37,13 +37,13 @@ public class CreditsScript : MonoBehaviour {
 		Vector3 start = new Vector3(0f, y, 0f);
 		AText.transform.localPosition = start;
 		Vector3 final = new Vector3(0f, y + h + 768f, 0f);
-		float timer = h / 60f;
+		float timer = h / Consts.CREDITS_SCROLL_SPEED;
 
 		LeanTween.moveLocal(AText.gameObject, final, timer);
 
 		// The trophy is set when the scroll time runs out, not when the player clicks out early.
 		Invoke("CloseCreditsFull", timer);
-		Invoke("ChangeImage", 5f);
+		Invoke("ChangeImage", Consts.CREDITS_SWITCH_DELAY);
 	}
 
 	void Unlock()
@@ -87,17 +87,17 @@ public class CreditsScript : MonoBehaviour {
         // the flag makes the two alternate every 5 s.
         if (IsCurrentA) {
 			ImageA.sprite = AvailableSprites[CurrentImage];
-			ImageA.CrossFadeAlpha (1f, 1f, false);
-			ImageB.CrossFadeAlpha (0f, 1f, false);
+			ImageA.CrossFadeAlpha (1f, Consts.CREDITS_SWITCH_SPEED, false);
+			ImageB.CrossFadeAlpha (0f, Consts.CREDITS_SWITCH_SPEED, false);
         } else {
 			ImageB.sprite = AvailableSprites [CurrentImage];
-			ImageB.CrossFadeAlpha (1f, 1f, false);
-			ImageA.CrossFadeAlpha (0f, 1f, false);
+			ImageB.CrossFadeAlpha (1f, Consts.CREDITS_SWITCH_SPEED, false);
+			ImageA.CrossFadeAlpha (0f, Consts.CREDITS_SWITCH_SPEED, false);
         }
 
 		IsCurrentA = !IsCurrentA;
 
-		Invoke("ChangeImage", 5f);
+		Invoke("ChangeImage", Consts.CREDITS_SWITCH_DELAY);
 	}
 
 	// Update is called once per frame
