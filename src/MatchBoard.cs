@@ -676,7 +676,7 @@ public class MatchBoard : ZActionWorker
         {
             if (IsBoardContainGrid())
             {
-                _tutor51Counter = 40;
+                _tutor51Counter = Consts.MOVES_TO_SHOW_TUTOR_51;
             }
         }
 	}
@@ -1071,7 +1071,7 @@ public class MatchBoard : ZActionWorker
                 {
                     if (IsBoardContainGrid())
                     {
-                        _tutor51Counter = 40;
+                        _tutor51Counter = Consts.MOVES_TO_SHOW_TUTOR_51;
                     }
                     else
                     {
