@@ -621,7 +621,7 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
             _arrowAtFire_40 = Tutor.CreateArrow(true, parentForArrow.transform);
             _arrowAtFire_40.gameObject.name = @"arrow_at_fire";
             _arrowAtFire_40.SetFromRightToLeft();
-            _arrowAtFire_40.transform.localPosition = new Vector3(45f, 0.0f, -0.1f);
+            _arrowAtFire_40.transform.localPosition = new Vector3(Consts.ARROW_AT_OBSTACLE_ITEM_PANEL_X, 0.0f, -0.1f);
         }
         _arrowAtFire_40.ShowArrow();
 
@@ -654,7 +654,7 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
             _arrowAtWind_43 = Tutor.CreateArrow(true, parentForArrow.transform);
             _arrowAtWind_43.gameObject.name = @"arrow_at_wind";
             _arrowAtWind_43.SetFromRightToLeft();
-            _arrowAtWind_43.transform.localPosition = new Vector3(45f, 0.0f, -0.1f);
+            _arrowAtWind_43.transform.localPosition = new Vector3(Consts.ARROW_AT_OBSTACLE_ITEM_PANEL_X, 0.0f, -0.1f);
         }
         _arrowAtWind_43.ShowArrow();
 
@@ -689,7 +689,7 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
             // apart by their parent slot.
             _arrowAtGem_46.gameObject.name = @"arrow_at_wind";
             _arrowAtGem_46.SetFromRightToLeft();
-            _arrowAtGem_46.transform.localPosition = new Vector3(45f, 0.0f, -0.1f);
+            _arrowAtGem_46.transform.localPosition = new Vector3(Consts.ARROW_AT_OBSTACLE_ITEM_PANEL_X, 0.0f, -0.1f);
         }
         _arrowAtGem_46.ShowArrow();
 

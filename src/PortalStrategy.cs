@@ -646,7 +646,7 @@ public class PortalStrategy : IBoardStrategy
 
                     _arrowAtPortal = Tutor.CreateArrow(false, portal_pos);
                     _arrowAtPortal.gameObject.name = "arrow_at_portal";
-                    _arrowAtPortal.transform.localPosition = new Vector3(0.6f, 0.0f, -1.0f);
+                    _arrowAtPortal.transform.localPosition = new Vector3(Consts.ARROW_AT_PORTAL_X, Consts.ARROW_AT_PORTAL_Y, -1.0f);
                     _arrowAtPortal.SetFromRightToLeft();
                     _arrowAtPortal.transform.localScale = new Vector3(0.6f, 0.6f, 1.0f);
 

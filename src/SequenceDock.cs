@@ -122,7 +122,7 @@ public class SequenceDock : MonoBehaviour
                 _arrowAtBattleSequence = Tutor.CreateArrow(true, transform);
                 _arrowAtBattleSequence.name = "arrow_at_battle_sequence";
                 _arrowAtBattleSequence.SetFromRightToLeft();
-                _arrowAtBattleSequence.transform.localPosition = new Vector3(50.0f, 0.0f, -0.1f);
+                _arrowAtBattleSequence.transform.localPosition = new Vector3(Consts.ARROW_AT_BATTLE_SEQUENCE_X, Consts.ARROW_AT_BATTLE_SEQUENCE_Y, -0.1f);
             }
 
             _arrowAtBattleSequence.ShowArrow();
