@@ -72,7 +72,7 @@ public class StarsController : MonoBehaviour
         cg.alpha = 0;
 
         // Fade-in takes 0.105 s, 30% of the 0.35 s flight.
-        float appearTime = STAR_ANIM_ALL_TIME * 0.3f;
+        float appearTime = STAR_ANIM_ALL_TIME * STAR_ANIM_OPACITY_PART;
         Helpers.FadeInCanvasGroup(star, cg, appearTime, true);
 
         Vector3 endScale = star.transform.localScale;
