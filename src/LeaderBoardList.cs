@@ -655,9 +655,9 @@ public class LeaderBoardList : MonoBehaviour
                 // and entry 7 stays just above it.
                 _leaders.RemoveRange(4, _playersPlace - 5);
             }
-            if (_leaders.Count > 6)
+            if (_leaders.Count > LIST_SIZE)
             {
-                _leaders.RemoveRange(6, _leaders.Count - 6);
+                _leaders.RemoveRange(LIST_SIZE, _leaders.Count - LIST_SIZE);
             }
         }
     }
