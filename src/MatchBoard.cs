@@ -356,7 +356,7 @@ public class MatchBoard : ZActionWorker
 		
 		// Until the intro or outro has been shown, the start is put off with a one-time event
 		// handler, which removes itself in OnIntroOutroShowed.
-		if((int)Singleton<GameManager>.Instance.Player.IntroOutroState == 0 ||
+		if(Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.IntroNeeded ||
            Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.OutroNeeded)
 		{
 			EventManager.OnIntroOutroShowedEvent += OnIntroOutroShowed;
@@ -743,7 +743,7 @@ public class MatchBoard : ZActionWorker
 		SetBoardValue(BoardValueType.BVT_CameraMovedToBoard);
 		
 		//call CheckTutors
-		if((int)Singleton<GameManager>.Instance.Player.IntroOutroState != 0 &&
+		if(Singleton<GameManager>.Instance.Player.IntroOutroState != EIntroOutroState.IntroNeeded &&
             Singleton<GameManager>.Instance.Player.IntroOutroState != EIntroOutroState.OutroNeeded)
 		{
 			LeanTween.delayedCall(5f, ()=> {CheckTutors();});
