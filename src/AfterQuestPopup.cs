@@ -73,7 +73,7 @@ public class AfterQuestPopup : MonoBehaviour
         // The inner content is built in Start, so ShowAfterQuestPopup before Start meets a null
         // _innerData.
         var windowData = Resources.Load("Prefabs/UI/afterquest_window/AfterQuestWindowInnerData", typeof(GameObject)) as GameObject;
-        var dataGO = Instantiate(windowData, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+        var dataGO = Instantiate(windowData, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity);
         dataGO.transform.SetParent(transform);
         dataGO.transform.localPosition = new Vector3(0.0f, 0.0f, -.1f);
         dataGO.transform.SetAsLastSibling();

@@ -135,7 +135,7 @@ public class AvatarDock : MonoBehaviour
     /// </summary>
     private void CreateEffect()
     {
-        GameObject obj = Instantiate(EffectPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate(EffectPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         obj.transform.SetParent(transform);
         obj.transform.localScale = new Vector3(1f, 1f, 1f);
         obj.transform.localPosition = new Vector3(0, 0, 0);

@@ -49,7 +49,7 @@ public class BattleMainMenuUIController : MonoBehaviour {
 		_atackPrefabEnemy = Resources.Load <GameObject> ("Prefabs/Match3/Board/BattleAttackEnemy");
 
 		GameObject enemyCursor = Resources.Load ("Prefabs/UI/match_3_main_menu/EnemyCursor") as GameObject;
-		_enemyCursor = GameObject.Instantiate (enemyCursor) as GameObject;
+		_enemyCursor = GameObject.Instantiate (enemyCursor);
 		_enemyCursor.transform.SetParent (transform, false);
 		_enemyCursorRectTransform = _enemyCursor.GetComponent <RectTransform> ();
 		// Uses the avatar's world position as an anchored position, so the cursor starts near the
@@ -106,7 +106,7 @@ public class BattleMainMenuUIController : MonoBehaviour {
 
 		Vector3 startPos = new Vector3 ((float) e.Data ["x"], (float) e.Data ["y"], 0);
 
-		GameObject p = Instantiate (projectilePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject p = Instantiate (projectilePrefab, Vector3.zero, Quaternion.identity);
 		p.transform.SetParent (transform, false);
 
 		p.transform.position = startPos;
@@ -169,11 +169,11 @@ public class BattleMainMenuUIController : MonoBehaviour {
 		GameObject playerPlace = transform.Find ("PlayerSequencePlace").gameObject;
 		GameObject enemyPlace = transform.Find ("EnemySequencePlace").gameObject;
 
-		_playerSequence = Instantiate (sequencePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		_playerSequence = Instantiate (sequencePrefab, Vector3.zero, Quaternion.identity);
 		_playerSequence.transform.SetParent (playerPlace.transform, false);
 		_playerSequence.GetComponent <SequenceDock> ().PlayerDependency = BattlePlayer.Player;
 
-		_enemySequence = Instantiate (sequencePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		_enemySequence = Instantiate (sequencePrefab, Vector3.zero, Quaternion.identity);
 		_enemySequence.transform.SetParent (enemyPlace.transform, false);
 		_enemySequence.GetComponent <SequenceDock> ().PlayerDependency = BattlePlayer.Enemy;
 	}

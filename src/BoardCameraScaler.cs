@@ -108,7 +108,7 @@ public class BoardCameraScaler : MonoBehaviour
         // Picks the preset whose ratio is closest to the screen's. On a tie the earlier entry in
         // the list is kept, because the comparison is strict. For a 2560x1600 screen (ratio 1.6)
         // this picks "16x10" with a camera size of 4.2.
-        float deviceRatio = (float)Screen.width / (float)Screen.height;
+        float deviceRatio = Screen.width / (float)Screen.height;
         int needableInd = 0;
         float needableDelta = Mathf.Abs(CAVE_RECT_MODIFIERS[needableInd].Ratio - deviceRatio);
         for (int i = 1; i < CAVE_RECT_MODIFIERS.Count; i++)

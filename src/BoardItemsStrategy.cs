@@ -591,7 +591,7 @@ public class BoardItemsStrategy : IBoardStrategy
             cell.HiddenItem = GameData.ItemType.None;
             cell.UpdateItemInRock();
 
-            cell.StartCoroutine(CollectItemOnScreen(((Component)cell).transform.position, itemId, count));
+            cell.StartCoroutine(CollectItemOnScreen(cell.transform.position, itemId, count));
         }
 
         yield return null;

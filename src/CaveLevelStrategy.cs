@@ -118,7 +118,7 @@ public class CaveLevelStrategy : IBoardStrategy
 		float progress = Mathf.Min(_totalLines, _lastBlowingLine - _groundStartLine);
 		// Divides by zero when the cave area is one row tall, since start and end lines are then
 		// equal.
-		float normalizedProgress = (float)progress / (float)(_totalLines);
+		float normalizedProgress = (float)progress / _totalLines;
 		
 		EventData e = new EventData("OnCaveMarkerPositionChangedEvent");
 		e.Data["Position"] = normalizedProgress;

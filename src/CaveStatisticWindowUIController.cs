@@ -98,7 +98,7 @@ public class CaveStatisticWindowUIController : BaseUIController {
 	private void BadgeCompleteAnimation (int amount) {
 		GameObject animationPrefab = Resources.Load ("Prefabs/UI/statistic_window/BadgeCompleteAnimation", typeof (GameObject)) as GameObject;
 
-		GameObject a = GameObject.Instantiate (animationPrefab, transform.position, transform.rotation) as GameObject;
+		GameObject a = GameObject.Instantiate (animationPrefab, transform.position, transform.rotation);
 		a.transform.SetParent (transform, false);
 		a.transform.position = BadgeBack.transform.position;
 

@@ -801,7 +801,7 @@ public class Cell : MonoBehaviour
         if (playEffect)
         {
             GameObject iceDestroyParticle = Resources.Load(@"Prefabs/Match3/TilesAnims/ice_destroy_anim", typeof(GameObject)) as GameObject;
-            GameObject particleInstance = (UnityEngine.GameObject)GameObject.Instantiate(iceDestroyParticle, gameObject.transform.position, Quaternion.identity);
+            GameObject particleInstance = GameObject.Instantiate(iceDestroyParticle, gameObject.transform.position, Quaternion.identity);
             particleInstance.transform.parent = gameObject.transform;
             Destroy(particleInstance, 5f);
         }
@@ -842,7 +842,7 @@ public class Cell : MonoBehaviour
             }
             
             GameObject chainBreakParticle = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
-            GameObject particleInstance = (UnityEngine.GameObject)GameObject.Instantiate(chainBreakParticle, gameObject.transform.position, Quaternion.identity);
+            GameObject particleInstance = GameObject.Instantiate(chainBreakParticle, gameObject.transform.position, Quaternion.identity);
             particleInstance.transform.parent = gameObject.transform;
 		    
             Destroy(particleInstance, 5f);

@@ -21,7 +21,7 @@ public class ChallengeDialogsStrategy : IBoardStrategy {
 		// When the greeting was already seen, only the bubble is shown, after 1.5 seconds.
 		if (Singleton<GameManager>.Instance.Settings.User.IsTutorialShowed(AMADEUS_DIALOG_ID) == false) {
 			GameObject go = Resources.Load<GameObject>("Prefabs/UI/DialogsViewer");
-			_dialogsViewerObject = MonoBehaviour.Instantiate(go, new Vector3(0,0,0), Quaternion.identity) as GameObject;
+			_dialogsViewerObject = MonoBehaviour.Instantiate(go, new Vector3(0,0,0), Quaternion.identity);
 			_dialogsViewer = _dialogsViewerObject.GetComponent<DialogsViewer>();
 			_dialogsViewer.InitDialogsViewer();
 			_dialogsViewer.OnStartDialogs += OndStartDialogs;

@@ -175,7 +175,7 @@ public class ChallengeStatisticWindowController : BaseUIController {
     {
         GameObject animationPrefab = Resources.Load("Prefabs/UI/statistic_window/BadgeCompleteAnimation", typeof(GameObject)) as GameObject;
 
-        GameObject a = GameObject.Instantiate(animationPrefab, transform.position, transform.rotation) as GameObject;
+        GameObject a = GameObject.Instantiate(animationPrefab, transform.position, transform.rotation);
         a.transform.SetParent(transform, false);
         a.transform.position = BadgeBack.transform.position;
 

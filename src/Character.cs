@@ -142,7 +142,7 @@ public class Character : MonoBehaviour
 		if (m_Bubble != null) return;
 
 		GameObject bubble = null;
-		bubble = (GameObject)Instantiate(m_BigBubblePrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
+		bubble = Instantiate(m_BigBubblePrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
 		bubble.name = bubbleSize;
 
 		m_Bubble = bubble.GetComponent<DialogBubble>();

@@ -133,7 +133,7 @@ public class CursorController : MonoBehaviour
         GameObject prefab = Resources.Load("Prefabs/UI/match_3_cursors/" + cursorType, typeof(GameObject)) as GameObject;
         // Each call creates a new instance and only the newest is kept in _cursor; earlier ones
         // stay in the container until removed by name.
-        _cursor = Instantiate(prefab, prefab.transform.position, prefab.transform.rotation) as GameObject;
+        _cursor = Instantiate(prefab, prefab.transform.position, prefab.transform.rotation);
 
         _cursor.transform.SetParent(_cursorContainer.transform, false);
         _cursor.transform.SetAsLastSibling();

@@ -279,7 +279,7 @@ public class DialogsViewer : MonoBehaviour
 			if (AvailableCharacters[i].name == speech.add)
 			{	
 
-				char_ = (GameObject)Instantiate(AvailableCharacters[i], new Vector3(0f, 0f, 0f), Quaternion.identity);
+				char_ = Instantiate(AvailableCharacters[i], new Vector3(0f, 0f, 0f), Quaternion.identity);
 				char_.name = speech.add;
 
 				Character c = char_.GetComponent<Character>();

@@ -211,10 +211,9 @@ public class DifferenceBoard : MinigameBase
             levelobj = DifferenceLevels[0];
         }
 
-        var levelGameObj = levelobj as GameObject;
-        if (levelGameObj != null) {
+        if (levelobj != null) {
 		    for(int i = 0;i < 2;i++) {
-				_levelObjs[i]		= (GameObject) GameObject.Instantiate(levelGameObj, Vector3.zero, Quaternion.identity);
+				_levelObjs[i]		= GameObject.Instantiate(levelobj, Vector3.zero, Quaternion.identity);
 				var levelTransf		= _levelObjs[i].transform;
                 levelTransf.SetParent(transform);
                 levelTransf.localScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -236,7 +235,7 @@ public class DifferenceBoard : MinigameBase
 
             // Exactly one copy of each pair stays visible, chosen at random.
             for(int i=0; i<_items[0].Count; i++) {
-                int r = Random.Range((int)0, (int)2);
+                int r = Random.Range(0, 2);
                 if (r == 1) {
                     _items[0][i].SetInvisible();
                 } else {

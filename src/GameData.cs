@@ -86,10 +86,10 @@ public class GameData
         while(reader.Read()) {
             // The outer loop finds the Items root and the inner loop then reads to the end of the
             // document, so only the first Items element is ever scanned.
-            if(reader.IsStartElement((string)"Items")) {			
+            if(reader.IsStartElement("Items")) {			
                 reader.ReadStartElement("Items");
                 while(reader.Read()) {
-                    if(reader.IsStartElement((string)"Item")) {
+                    if(reader.IsStartElement("Item")) {
                         CollectibleItemData itemData = new CollectibleItemData();
                         // Enum.Parse is case-sensitive here, so a type attribute that does not
                         // match an ItemType member exactly throws and stops the load.
@@ -127,14 +127,14 @@ public class GameData
             // The expected shape is ASpline > Spline > Name, APoint > PointF > X, Y, then
             // Category. The reader moves forward only, so these child elements must appear in this
             // order.
-            if(reader.IsStartElement((string)"ASpline")) {		
+            if(reader.IsStartElement("ASpline")) {		
                 reader.ReadStartElement("ASpline");
-                while(reader.ReadToNextSibling((string)"Spline")) {
+                while(reader.ReadToNextSibling("Spline")) {
                     List<Vector3> spline = new List<Vector3>();
-                    reader.ReadToFollowing((string)"Name");
+                    reader.ReadToFollowing("Name");
                     string name = reader.ReadElementContentAs(typeof(string) , null) as string;
 
-                    reader.ReadToFollowing((string)"APoint");
+                    reader.ReadToFollowing("APoint");
                     reader.ReadStartElement("APoint");
                     // Each PointF becomes one point with z set to 0. For example, X=12.5 and Y=-3
                     // give (12.5, -3, 0).
@@ -179,11 +179,11 @@ public class GameData
         var reader = XmlReader.Create(new System.IO.StringReader(dataAsset.text));
         while(reader.Read()) 
         {
-            if(reader.IsStartElement((string)"powerups"))
+            if(reader.IsStartElement("powerups"))
             {			
                 reader.ReadStartElement("powerups");
                 while(reader.Read()) {
-                    if(reader.IsStartElement((string)"powerup")) {
+                    if(reader.IsStartElement("powerup")) {
                         PowerUpData powerUpData = new PowerUpData();
                         // The type attribute is required and must match a PowerUpType member
                         // exactly. A duplicate type replaces the earlier entry.

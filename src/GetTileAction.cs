@@ -103,7 +103,7 @@ public class GetTileAction : ZAction
 				GameObject effect = Resources.Load(path, typeof(GameObject)) as GameObject;
 				if (effect != null)
 				{
-					GameObject instEfect = GameObject.Instantiate(effect, _cell.transform.position, Quaternion.identity) as GameObject;
+					GameObject instEfect = GameObject.Instantiate(effect, _cell.transform.position, Quaternion.identity);
 					instEfect.transform.parent = _cell.transform;
 					Destroy(instEfect, 1.5f);
 				}
@@ -180,7 +180,7 @@ public class GetTileAction : ZAction
 		}
 		
 		// The old tile type is passed as the value, so listeners can tell which tile was removed.
-		_board.SetBoardValue(BoardValueType.BVT_TileGet, (int)_cell.TileType, (float)((int)_cellPrevTileType), _cell.BoardPos);
+		_board.SetBoardValue(BoardValueType.BVT_TileGet, (int)_cell.TileType, (int)_cellPrevTileType, _cell.BoardPos);
 		
 		// Clearing the cell reference means End must not run twice on the same action.
 		_cell = null;

@@ -58,7 +58,7 @@ public class GoldPanel : MonoBehaviour
         // Spending or no change shows no pop-up, only the count tween.
         if (added > 0)
         {
-            GameObject element = (GameObject)GameObject.Instantiate(_heartDockPlusPopupPrefab, Vector3.zero, Quaternion.identity);
+            GameObject element = GameObject.Instantiate(_heartDockPlusPopupPrefab, Vector3.zero, Quaternion.identity);
             element.GetComponent<HeartDockPlusPopup>().SetAmount(added);
             element.GetComponent<HeartDockPlusPopup>().StartAnimation();
             element.transform.SetParent(transform, false);

@@ -371,7 +371,7 @@ public class LeaderBoardList : MonoBehaviour
 
             if (pair.Value.LevelsStates.ContainsKey(_level))
             {
-                leaderData.Points = (int)(pair.Value.LevelsStates[_level].MaxPoints);
+                leaderData.Points = pair.Value.LevelsStates[_level].MaxPoints;
             }
 
             // Local users other than the player are listed only with a positive score; the player
@@ -474,7 +474,7 @@ public class LeaderBoardList : MonoBehaviour
 
             if (pair.Value.LevelsStates.ContainsKey(_level))
             {
-                leaderData.Points = (int)(pair.Value.LevelsStates[_level].MaxPoints);
+                leaderData.Points = pair.Value.LevelsStates[_level].MaxPoints;
             }
 
             if (leaderData.Name == userName)

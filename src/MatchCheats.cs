@@ -29,7 +29,7 @@ public static class MatchCheats
 		{
 			InputCheatcode = string.Empty;
 			IsCheatEnabled = !IsCheatEnabled;
-			GameObject banner = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/CheatsEnabled"));
+			GameObject banner = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/CheatsEnabled"));
 			banner.transform.SetParent(GameObject.Find("UICanvas").transform, false);
 		}
 

@@ -17,7 +17,7 @@ public class MatchHelperTools : MonoBehaviour
 
     // The int overload of Range excludes the max, so each of the six items is picked with a 1/6
     // chance.
-    return Types[UnityEngine.Random.Range((int) 0, Types.Count)];
+    return Types[UnityEngine.Random.Range(0, Types.Count)];
   }
   
   /// <summary>

@@ -276,7 +276,7 @@ public class MatchManager : MonoBehaviour  {
         if(canvasAsGO != null && canvasAsGO.GetComponent<Canvas>() != null)
             OnMapLoaded(map);
         else
-            LeanTween.delayedCall( 0.1f,(System.Action)(() => { TryOnMapLoaded(map); }));
+            LeanTween.delayedCall( 0.1f,() => { TryOnMapLoaded(map); });
     }
 
     void OnMapLoaded(X_UniTMX.Map map)

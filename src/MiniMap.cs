@@ -391,7 +391,7 @@ public class MiniMap : MonoBehaviour
 	{
 		EventTrigger.TriggerEvent trigger = new EventTrigger.TriggerEvent();
 		
-		trigger.AddListener((eventData) => action((BaseEventData)eventData));
+		trigger.AddListener((eventData) => action(eventData));
 		
 		EventTrigger.Entry entry = new EventTrigger.Entry {callback = trigger, eventID = triggerType};
 

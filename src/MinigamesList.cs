@@ -31,7 +31,7 @@ public class MinigamesList : MonoBehaviour
 
             for (var j = 0; j < buttonsNum; j++)
             {
-                GameObject inst = (GameObject)Instantiate(ButtonPrefab, new Vector3(0, 0, 0), Quaternion.identity);
+                GameObject inst = Instantiate(ButtonPrefab, new Vector3(0, 0, 0), Quaternion.identity);
                 inst.transform.SetParent(ContentPanel, false);
                 MinigameSelectionButton pb = inst.GetComponent<MinigameSelectionButton>();
                 _buttons.Add(pb);

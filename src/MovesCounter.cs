@@ -89,7 +89,7 @@ public class MovesCounter : MonoBehaviour {
 	/// 0.75 s delay plus 0.2 s fade.
 	/// </summary>
 	private void PlayPopupAddEffect() {
-		GameObject itemGO = GameObject.Instantiate(PlusPowerUpPrefab, transform.position, transform.rotation) as GameObject;
+		GameObject itemGO = GameObject.Instantiate(PlusPowerUpPrefab, transform.position, transform.rotation);
 		Text coinText = itemGO.transform.Find("Text").GetComponent<Text>();
 		coinText.text = "+20";
 		

@@ -611,7 +611,7 @@ public class PlayWindowUIController : BaseUIController
 		}
 		int itemsCount = _leaders.Count;
 		// The player already shows on the first page, so the list stays at the top.
-		if(currentItemId < (int)(LIST_SIZE))
+		if(currentItemId < LIST_SIZE)
 		{
 			return 0.0f;
 		}

@@ -190,7 +190,7 @@ public class PortalStrategy : IBoardStrategy
                         CreateUnlockedPortalEffect(portal);
                         CreateUnlockedPortalEffect(linkedPortal);
 
-                        _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linkedPortal.Id, (float)portal.LinkedAreaIndex);
+                        _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linkedPortal.Id, portal.LinkedAreaIndex);
                     }
                 }
 
@@ -251,7 +251,7 @@ public class PortalStrategy : IBoardStrategy
             CreateUnlockedPortalEffect(linkedPortal);
 
             TryShowPortalArrow(portal);
-            _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linkedPortal.Id, (float)portal.LinkedAreaIndex);
+            _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linkedPortal.Id, portal.LinkedAreaIndex);
         }
         else
         {

@@ -102,10 +102,10 @@ public class PotionMixingFlask : MonoBehaviour
         // Without this cancel, two tweens would write the filler height at the same time.
         LeanTween.cancel(Obj);
         LeanTween.value(Obj, _tempAmount, Amount, time)
-            .setOnUpdate((System.Action<float>)((val) =>
+            .setOnUpdate((val) =>
             {
                 SetFlaskLevel(val);
-            }));
+            });
     }
 
     /// <summary>
@@ -165,10 +165,10 @@ public class PotionMixingFlask : MonoBehaviour
         float time = HIGHLIGHT_TIME * (1 - HighlightImg.color.a);
 
         LeanTween.value(g, HighlightImg.color, new Color(1, 1, 1, 1), time)
-            .setOnUpdate((System.Action<Color>)((val) =>
+            .setOnUpdate((val) =>
             {
                 HighlightImg.color = val;
-            }));
+            });
     }
 
     public void OnUnHighlight()
@@ -179,10 +179,10 @@ public class PotionMixingFlask : MonoBehaviour
 
         LeanTween.cancel(g);
         LeanTween.value(g, HighlightImg.color, new Color(1, 1, 1, 0), time)
-            .setOnUpdate((System.Action<Color>)((val) =>
+            .setOnUpdate((val) =>
             {
                 HighlightImg.color = val;
-            }));
+            });
     }
 
     public void OnOver()
@@ -194,10 +194,10 @@ public class PotionMixingFlask : MonoBehaviour
         float time = OVER_TIME * (1 - OverImg.color.a);
 
         LeanTween.value(g, OverImg.color, new Color(1, 1, 1, 1), time)
-            .setOnUpdate((System.Action<Color>)((val) =>
+            .setOnUpdate((val) =>
             {
                 OverImg.color = val;
-            }));
+            });
     }
 
     public void OnUnOver()
@@ -209,10 +209,10 @@ public class PotionMixingFlask : MonoBehaviour
         float time = UN_OVER_TIME * OverImg.color.a;
 
         LeanTween.value(g, OverImg.color, new Color(1, 1, 1, 0), time)
-            .setOnUpdate((System.Action<Color>)((val) =>
+            .setOnUpdate((val) =>
             {
                 OverImg.color = val;
-            }));
+            });
     }
 
     /// <summary>
@@ -226,14 +226,14 @@ public class PotionMixingFlask : MonoBehaviour
         LeanTween.cancel(g);
 
         LeanTween.value(g, HighlightImg.color, new Color(1, 1, 1, 1), WIN_HIGHLIGHT_TIME)
-            .setOnUpdate((System.Action<Color>)((val) => { 
+            .setOnUpdate((val) => { 
                 HighlightImg.color = val; 
-            }))
-            .setOnComplete((System.Action)(() => { 
+            })
+            .setOnComplete(() => { 
                 // Invoke finds PourOut by name, so renaming that method breaks this call without
                 // any compile error.
                 Invoke("PourOut", WIN_ANIMATION_TIME);
-        }));
+        });
     }
 
     private void PourOut()

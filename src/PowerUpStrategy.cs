@@ -93,8 +93,8 @@ public class PowerUpStrategy : IBoardStrategy
     private void PlayUseItemAnimation(string itemName)
     {
         EventData d = new EventData("OnObstacleItemUsedEvent");
-        d.Data["itemName"] = (object)itemName;
-        d.Data["handled_by_powerup"] = (object)true;
+        d.Data["itemName"] = itemName;
+        d.Data["handled_by_powerup"] = true;
         Singleton<GameManager>.Instance.EventManager.CallOnObstacleItemUsedEvent(d);
     }
     private void Use(GameData.PowerUpType powerType)

@@ -108,7 +108,7 @@ public class PowerupBuyWindowUIController : BaseUIController
         if (_popupPrefab == null)
             _popupPrefab = Resources.Load("Prefabs/UI/powerup_buy/PowerupBuyPlus1Anim", typeof(GameObject)) as GameObject;
 
-        GameObject popup = Instantiate(_popupPrefab, transform.position, transform.rotation) as GameObject;
+        GameObject popup = Instantiate(_popupPrefab, transform.position, transform.rotation);
         popup.transform.SetParent(transform.parent, false);
 
         Vector3 beginEffectPos = _effectsPoses[_powerupType];

@@ -224,7 +224,7 @@ public class PowerupMetter : MonoBehaviour
 		float animTime = CHANGE_SPEED * Mathf.Abs (_count - _currentCount);
 		if (animTime > MAX_TIME)
 			animTime = MAX_TIME;
-		LeanTween.value (go, (float)_currentCount, (float)_count, animTime)
+		LeanTween.value (go, _currentCount, _count, animTime)
 				 .setOnUpdate ((float val) => SetPointsForce ((int)val));
 	}
 
@@ -236,7 +236,7 @@ public class PowerupMetter : MonoBehaviour
 		if (points < 0)
 			points = 0;
 
-		float grad = ((float)points) / divider;
+		float grad = points / divider;
 
 		if (grad >= 1f) {
 

@@ -313,7 +313,7 @@ public class ResourceVeinStrategy : IBoardStrategy
 		// Update divides by 100.
 		vein.ShakeStrength = countToAdd / 3f;
 		vein.ShakeTime = 0.3f;
-		_board.SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)vein.Type, (int)amount, BoardPos.Zero);
+		_board.SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)vein.Type, amount, BoardPos.Zero);
 	}
 
 	/// <summary>

@@ -226,7 +226,7 @@ public class ResourcesDock : MonoBehaviour
 		float animTime = CHANGE_SPEED * Mathf.Abs (Counters [type].Count - Counters [type].CurrentCount);
 		if (animTime > 3f)
 			animTime = 3f;
-		LeanTween.value (go, (float)Counters [type].CurrentCount, (float)Counters [type].Count, animTime)
+		LeanTween.value (go, Counters [type].CurrentCount, Counters [type].Count, animTime)
 			.setOnUpdate ((float val) => UpdateCount (type, (int)val));
 	}
 

@@ -286,7 +286,7 @@ public class RestorePanel : MonoBehaviour
     {
         if (_upgradeOver != null)
         {
-            var itemBi = (UpgradeItem)_upgradeOver;
+            var itemBi = _upgradeOver;
             if (!itemBi.Upgraded)
             {
                 SetState(itemBi, "s");

@@ -81,7 +81,7 @@ public class RestoreScript : MonoBehaviour {
                     // loads "bup_roof_f"... more exactly "bu_roof_f".
                     string mName = "b" + upgrades[i].name;
                     Sprite mask = Resources.Load<Sprite>("art/restore_window_masks/" + mName);
-                    GameObject go = Instantiate(PreviewUpgradeEffectPrefab) as GameObject;
+                    GameObject go = Instantiate(PreviewUpgradeEffectPrefab);
                     go.transform.SetParent(upgrades[i].transform);
                     // Both the else branch and OnBuyUpgradeVariant find this instance by the name
                     // "preview".
@@ -135,7 +135,7 @@ public class RestoreScript : MonoBehaviour {
                 string maskName = "b" + upgrade[i].name;
                 Sprite mask = Resources.Load<Sprite>("art/restore_window_masks/" + maskName);
                 for (int j = 0; j < RestoreUpgradeEffectPrefabs.Count; j++) {
-                    GameObject go = Instantiate(RestoreUpgradeEffectPrefabs[j]) as GameObject;
+                    GameObject go = Instantiate(RestoreUpgradeEffectPrefabs[j]);
                     go.transform.SetParent(upgrade[i].transform);
                     go.transform.transform.localPosition = new Vector3(0, 0, -1);
                     MaskedParticles mp = go.GetComponent<MaskedParticles>();
@@ -170,7 +170,7 @@ public class RestoreScript : MonoBehaviour {
     }
 
     private void ShowNightToDayEffect() {
-        GameObject prefab = Instantiate(RestoreNightToDayPrefab) as GameObject;
+        GameObject prefab = Instantiate(RestoreNightToDayPrefab);
         // A z of -5 places the effect between the camera at -10 and the origin.
         prefab.transform.position = new Vector3(0, 0, -5);
         Destroy(prefab, 11.0f);

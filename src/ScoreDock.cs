@@ -62,7 +62,7 @@ public class ScoreDock : MonoBehaviour
 		{
 			popuptext = (string)e.Data["popuptext"];
 		}
-		Vector3 spawnPos = new Vector2((float)(int)e.Data["x"], (float)(int)e.Data["y"]);
+		Vector3 spawnPos = new Vector2((int)e.Data["x"], (int)e.Data["y"]);
 		var useOffset = false;
 		if(e.Data.ContainsKey("useOffset"))
 		{
@@ -78,7 +78,7 @@ public class ScoreDock : MonoBehaviour
 		GameObject popupParticle = null;
 		if (!noAnim)
 		{
-			popupObject = (GameObject)Instantiate(_popupPrefab, transform.position, transform.rotation);
+			popupObject = Instantiate(_popupPrefab, transform.position, transform.rotation);
 			popupObject.transform.SetParent(transform.parent.transform.parent, false);
 			popupObject.transform.localPosition = spawnPos;
 			popupParticle = popupObject.transform.Find("Text").gameObject;
@@ -114,7 +114,7 @@ public class ScoreDock : MonoBehaviour
 
 			if (Singleton<GameManager>.Instance.Player.ShowAnimations)
 			{
-				var p = (GameObject) Instantiate(_popupPrefabParticle, transform.position, transform.rotation);
+				var p = Instantiate(_popupPrefabParticle, transform.position, transform.rotation);
 				p.transform.SetParent(gameObject.transform, false);
 				// The trail particle is parented to this dock, not to the popup's parent, so the
 				// spawn position is shifted by the dock's local position.
@@ -145,7 +145,7 @@ public class ScoreDock : MonoBehaviour
 		// label is shown instead.
 		OnDestroy();
 		gameObject.SetActive(false);
-		var caveLevelText = (GameObject)Instantiate(CaveLevelTextPrefab, CaveLevelTextPrefab.transform.position, Quaternion.identity);
+		var caveLevelText = Instantiate(CaveLevelTextPrefab, CaveLevelTextPrefab.transform.position, Quaternion.identity);
 		caveLevelText.transform.SetParent(transform.parent, false);
 		caveLevelText.transform.SetAsLastSibling();
 	}
@@ -314,7 +314,7 @@ public class ScoreDock : MonoBehaviour
 
 		// Fill fraction of this star's own segment. With thresholds 100/250/400 and 175 points,
 		// star 1 gets (175-100)/150 = 0.5.
-		float koef = (float)points / maxPoints;
+		float koef = points / maxPoints;
 
 		if (koef > 1)
 			koef = 1;
@@ -369,7 +369,7 @@ public class ScoreDock : MonoBehaviour
 
 	private void CreateEffect(int starNumber)
 	{
-		GameObject effect = (GameObject)Instantiate(EffectPrefab, new Vector3(0, 0, 0), Quaternion.identity);
+		GameObject effect = Instantiate(EffectPrefab, new Vector3(0, 0, 0), Quaternion.identity);
 		effect.transform.SetParent(Glows[starNumber].transform);
 		// MAX_TIME is used here as a scale factor, not as a time.
 		effect.transform.localScale = new Vector3(MAX_TIME, MAX_TIME, 1);

@@ -162,7 +162,7 @@ public class SelectFriendsScript : MonoBehaviour
         {
             string id = GameManager.Instance.Facebook.FriendsList[i].name;
 
-            prefab = Instantiate(FriendElementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            prefab = Instantiate(FriendElementPrefab, Vector3.zero, Quaternion.identity);
             prefab.transform.FindChild("Name").GetComponent<Text>().text = id;
             prefab.transform.SetParent(AllGridLayout, false); // положили его в нужную группу
             // Every row starts checked, matching show() turning Select All on.
@@ -190,7 +190,7 @@ public class SelectFriendsScript : MonoBehaviour
             // checkbox.
             if (GameManager.Instance.Facebook.FriendsList[i].isInvited)
             {
-                prefab = Instantiate(FriendElementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                prefab = Instantiate(FriendElementPrefab, Vector3.zero, Quaternion.identity);
                 prefab.transform.FindChild("Name").GetComponent<Text>().text = id;
                 prefab.transform.SetParent(FriendGridLayout, false); // положили его в нужную группу
                 prefab.transform.Find("CheckBox_Mode").GetComponent<Toggle>().isOn = true;

@@ -286,7 +286,7 @@ public class SequenceDock : MonoBehaviour
         // y = -232 (4 * -58), and Slots[4] is named "0" at y = 0.
         for (int i = SEQUENCE_LENGTH - 1; i >= 0; i--)
         {
-            GameObject slot = Instantiate(SequenceSlotPrefab, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+            GameObject slot = Instantiate(SequenceSlotPrefab, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity);
             slot.transform.SetParent(SlotsPlace, false);
             slot.transform.localPosition = new Vector3(0.0f, -i * SLOTS_DX, 0.0f);
             slot.gameObject.name = i.ToString();

@@ -58,7 +58,7 @@ public class ShopUIController : BaseUIController
 		foreach (KeyValuePair<GameData.ShopItemType, ShopItemData> kvp in Singleton<GameManager>.Instance.GameData.XMLshopItemsData)
 		{
 			List<ItemSlotUIController> tab = _slots[kvp.Value.Tab];
-			GameObject slot = (GameObject)Instantiate(ItemSlotPrefab);
+			GameObject slot = Instantiate(ItemSlotPrefab);
 			slot.name = kvp.Key.ToString();
 			slot.transform.SetParent(_contents[kvp.Value.Tab], false);
 			slot.transform.localPosition = new Vector3(tab.Count * ItemsDX, 0f, 0f);

@@ -219,7 +219,7 @@ public class SlotMachineController : MonoBehaviour {
     private void PlayPopupAddEffect()
     {
         MusicManager.playSound(GameData.AudioClips.rewarding_chime_2.ToString());
-        var gObj = Instantiate(_heartDockPlusPopupPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        var gObj = Instantiate(_heartDockPlusPopupPrefab, Vector3.zero, Quaternion.identity);
         gObj.transform.SetParent(transform.root.Find("/UICanvas/map_main_menu/HeartDock"), false);
         gObj.transform.localPosition = new Vector3(-45f, -10f, 0f);
         gObj.GetComponent<HeartDockPlusPopup>().StartAnimation();

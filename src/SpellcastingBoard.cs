@@ -82,7 +82,7 @@ public class SpellcastingBoard : MinigameBase {
             knot.gameObject.SetActive(true);
         }
         else {
-            var go = Instantiate(KnotPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var go = Instantiate(KnotPrefab, Vector3.zero, Quaternion.identity);
             go.transform.SetParent(KnotsContainer.transform, false);
             go.transform.localPosition = Vector3.zero;
             knot = go.GetComponent<SpellcastingKnot>();
@@ -260,7 +260,7 @@ public class SpellcastingBoard : MinigameBase {
                 // MIN_DISTANCE_TO_PARTICLE, limiting how many are created each frame.
                 if (distanceFromLast >= MIN_DISTANCE_TO_PARTICLE) {
                     _lastParticlePos = pos;
-                    var particleObj = Instantiate(ParticlesPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                    var particleObj = Instantiate(ParticlesPrefab, Vector3.zero, Quaternion.identity);
                     particleObj.name = "Particles";
                     particleObj.transform.SetParent(ParticlesContainer);
                     particleObj.transform.localScale = Vector3.one;
@@ -339,7 +339,7 @@ public class SpellcastingBoard : MinigameBase {
             return false;
         // GetPixel needs the mask texture to be readable; a pixel counts as inside only if its
         // alpha is above zero.
-        var pixelColor = Mask.sprite.texture.GetPixel((int) x, (int) y);
+        var pixelColor = Mask.sprite.texture.GetPixel(x, y);
         var val = pixelColor.a;
         if (val == 0f)
             return false;
@@ -475,7 +475,7 @@ public class SpellcastingBoard : MinigameBase {
                 _wandParticlesTransform = null;
             }
 
-            var particleObj = Instantiate(WandParticlesPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var particleObj = Instantiate(WandParticlesPrefab, Vector3.zero, Quaternion.identity);
             particleObj.name = "WandParticles";
             _wandParticlesTransform = particleObj.transform;
             // Parented under the mask, so Update moves it to the cursor's world position each

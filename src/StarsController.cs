@@ -100,7 +100,7 @@ public class StarsController : MonoBehaviour
 
         LeanTween.moveLocal(star, endPosition, aTime).setOnComplete(() => 
             {
-                var badgeComplete = Instantiate(BadgeCompletePrefab, transform.position, transform.rotation) as GameObject;
+                var badgeComplete = Instantiate(BadgeCompletePrefab, transform.position, transform.rotation);
                 badgeComplete.transform.SetParent(star.transform, false);
                 badgeComplete.transform.localPosition = new Vector3(0.0f, -50.0f, 0.0f);
                 // Each badge shows more gold than the last: star n (0-based) shows GOLD_PER_STAR *
@@ -148,7 +148,7 @@ public class StarsController : MonoBehaviour
 
     private void CreateEffect(int starNumber)
     {
-        GameObject curEffect = (GameObject)Instantiate(EffectPrefab, new Vector3(0, 0, 0), Quaternion.identity);
+        GameObject curEffect = Instantiate(EffectPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         curEffect.transform.SetParent(Stars[starNumber].transform);
         curEffect.transform.localScale = new Vector3(3f, 3f, 1);
         curEffect.transform.localPosition = new Vector3(0f, 0f, 0f);

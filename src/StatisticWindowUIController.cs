@@ -448,7 +448,7 @@ public class StatisticWindowUIController : BaseUIController
         GameObject badgeCompleteAnim = Instantiate(BadgeCompletePrefab, transform.position, transform.rotation) as GameObject;
         badgeCompleteAnim.transform.SetParent(transform, false);
         badgeCompleteAnim.transform.position = _badgeIcon.transform.position + new Vector3(0, 0.2f);
-        badgeCompleteAnim.GetComponent<BadgeCompleteAnimation>().PlayAnimation((int)amount);
+        badgeCompleteAnim.GetComponent<BadgeCompleteAnimation>().PlayAnimation(amount);
         Singleton<GameManager>.Instance.Settings.User.AddGoldGlobal(0);
     }
 

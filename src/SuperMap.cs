@@ -269,7 +269,7 @@ public class SuperMap : MonoBehaviour
     private void AddEventTrigger(UnityEngine.Events.UnityAction<BaseEventData> action, EventTriggerType triggerType)
     {
         EventTrigger.TriggerEvent trigger = new EventTrigger.TriggerEvent();
-        trigger.AddListener((eventData) => action((BaseEventData)eventData));
+        trigger.AddListener((eventData) => action(eventData));
 
         EventTrigger.Entry entry = new EventTrigger.Entry
         {

@@ -52,7 +52,7 @@ public class SymbolsBoard : MinigameBase {
 			_knotsPool.RemoveAt (lastIndex);
 			knot.gameObject.SetActive (true);
 		} else {
-			GameObject go = Instantiate (KnotPrefab,Vector3.zero,Quaternion.identity) as GameObject;
+			GameObject go = Instantiate (KnotPrefab,Vector3.zero,Quaternion.identity);
 			go.transform.SetParent (KnotsContainer.transform,false);
 			go.transform.localPosition = Vector3.zero;
 			knot = go.GetComponent<SymbolsKnot> ();
@@ -68,7 +68,7 @@ public class SymbolsBoard : MinigameBase {
 			_linksPool.RemoveAt (lastIndex);
 			link.gameObject.SetActive (true);
 		} else {
-			Transform tr = (Instantiate (LinkPrefab,Vector3.zero,Quaternion.identity) as GameObject).transform;
+			Transform tr = Instantiate (LinkPrefab,Vector3.zero,Quaternion.identity).transform;
 			tr.SetParent (KnotsContainer.transform,false);
 			tr.localPosition = Vector3.zero;
 			link = tr.GetComponent<SymbolsLink> ();

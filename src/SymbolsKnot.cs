@@ -108,7 +108,7 @@ public class SymbolsKnot : MonoBehaviour {
 	private void AddEventTrigger(UnityEngine.Events.UnityAction<BaseEventData> action, EventTriggerType triggerType)
 	{
 		EventTrigger.TriggerEvent trigger = new EventTrigger.TriggerEvent();
-		trigger.AddListener((eventData) => action((BaseEventData)eventData));
+		trigger.AddListener((eventData) => action(eventData));
 
 		EventTrigger.Entry entry = new EventTrigger.Entry() { callback = trigger, eventID = triggerType };
 		_eventTrigger.triggers.Add(entry);

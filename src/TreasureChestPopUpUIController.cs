@@ -251,7 +251,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
 
 		EventData e = new EventData("OnNeedAddItemToBagEvent");
 		// The bag update gets delay plus tween time, so it matches the moment the key lands.
-		e.Data ["time"] = (float)UIConsts.EFFECTS_FLY_OBSTACLE_DELAY_TIME + (float)UIConsts.EFFECTS_FLY_OBSTACLE_TWEEN_TIME;
+		e.Data ["time"] = UIConsts.EFFECTS_FLY_OBSTACLE_DELAY_TIME + UIConsts.EFFECTS_FLY_OBSTACLE_TWEEN_TIME;
 		Singleton<GameManager>.Instance.EventManager.CallOnNeedAddItemToBagEvent(e);
 	}
 

@@ -442,7 +442,7 @@ public class UpgradeItem : MonoBehaviour
 		obj.SetActive(false);
 
 		//FX explosion
-		GameObject pObj = Instantiate(UnlockParticlePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject pObj = Instantiate(UnlockParticlePrefab, Vector3.zero, Quaternion.identity);
 		// The particle is parented three levels above the chain so it is not clipped or hidden
 		// with the item; world position is then copied from the chain.
 		pObj.transform.SetParent (obj.transform.parent.parent.parent, false);

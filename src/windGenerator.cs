@@ -36,7 +36,7 @@ public class WindGenerator : MonoBehaviour
 
         if (effectIndex < 3)    // clouds
         {
-            _windObject = Instantiate(WindEffectPrefabs[effectIndex], Vector3.zero, Quaternion.identity, transform) as GameObject;
+            _windObject = Instantiate(WindEffectPrefabs[effectIndex], Vector3.zero, Quaternion.identity, transform);
             _windObject.transform.localPosition = Vector3.zero;
 
             // flip randomly
