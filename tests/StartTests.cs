@@ -75,6 +75,8 @@ public class StartTests : GameTest
 	public void APlayerAddedFromTheListNeedsAFreeNameChoosesTheModeAndReturnsToTheList()
 	{
 		ToMainMenuAs("Ann");
+		Manager.Settings.SetCustomCursorName("custom_cursor_2");
+		Manager.Settings.SetCustomCursor(true);
 		Open(UIConsts.FORM_ID.USER_SELECTION_WINDOW);
 		Run(1f);
 		Click(Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.USER_SELECTION_WINDOW), "ButtonAddNew");
@@ -92,6 +94,8 @@ public class StartTests : GameTest
 
 		Assert.Equal("Bob", Manager.Player.Name);
 		Assert.False(Manager.Player.RelaxedMode);
+		Assert.True(Manager.Settings.Users["Ann"].CustomCursor);
+		Assert.Equal("custom_cursor_2", Manager.Settings.Users["Ann"].CustomCursorName);
 		Assert.Equal(UIConsts.FORM_ID.USER_SELECTION_WINDOW, GameFlow.CurrentActiveWindowId);
 		Assert.Equal("Ann", Manager.GameFlow.GetFormFromID(UIConsts.FORM_ID.USER_SELECTION_WINDOW).transform.Find("Item_1/Text").GetComponent<Text>().text);
 	}
