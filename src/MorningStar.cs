@@ -91,12 +91,12 @@ public class MorningStar : PowerUpsBase
 
     public override bool OnMouseDown(Cell cell)
     {
-        // The cell is locked at once so nothing else takes it during the 0.1 s delay before
-        // SmashCell unlocks it.
-        cell.Locked = true;
-
         if(_hitsCount > 0)
         {
+            // The cell is locked at once so nothing else takes it during the 0.1 s delay before
+            // SmashCell unlocks it.
+            cell.Locked = true;
+
             EventData evt = new EventData("OnPlaySmashAnim");
             Singleton<GameManager>.Instance.EventManager.CallOnPlaySmashAnim(evt);
 

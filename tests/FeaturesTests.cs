@@ -461,13 +461,27 @@ public class FeaturesTests : GameTest
 		Run(1f);
 		Assert.Equal(CellType.CT_Normal, board.GetCell(0, 7).CellType);
 		Assert.IsType<BoardMousePowerUpState>(board.MouseState);
-		for (int x = 1; x < 9 && board.MouseState is BoardMousePowerUpState; x++)
+		int hits = Manager.Settings.User.PowerUpsUpgradeLevel[GameData.PowerUpType.Morningstar] + MatchConsts.MORNING_STAR_START_HIT;
+		for (int x = 1; x < hits - 1; x++)
 		{
 			Tap(board, board.GetCell(x, 1));
 			Run(1f);
 		}
+		Assert.IsType<BoardMousePowerUpState>(board.MouseState);
+		// the last hit, and a click on another cell within the 0.1 s before that smash lands
+		foreach (Cell cell in new[] { board.GetCell(7, 1), board.GetCell(8, 1) })
+		{
+			Input.mousePosition = board.GetCamera().WorldToScreenPoint(cell.transform.position);
+			UnityEngine.Player.Frame(0.01f);
+			Input.SetMouseButton(0, true);
+			UnityEngine.Player.Frame(0.01f);
+			Input.SetMouseButton(0, false);
+			UnityEngine.Player.Frame(0.01f);
+		}
+		Run(1f);
 		Assert.IsType<BoardMouseMatchingState>(board.MouseState);
 		Assert.Empty(board.PowerUpWorker.GetAAction());
+		Assert.False(board.GetCell(8, 1).Locked);
 	}
 
 	[Fact]
