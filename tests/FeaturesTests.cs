@@ -469,7 +469,7 @@ public class FeaturesTests : GameTest
 		}
 		Assert.IsType<BoardMousePowerUpState>(board.MouseState);
 		// the last hit, and a click on another cell within the 0.1 s before that smash lands
-		foreach (Cell cell in new[] { board.GetCell(7, 1), board.GetCell(8, 1) })
+		foreach (Cell cell in new[] { board.GetCell(hits - 1, 1), board.GetCell(hits, 1) })
 		{
 			Input.mousePosition = board.GetCamera().WorldToScreenPoint(cell.transform.position);
 			UnityEngine.Player.Frame(0.01f);
@@ -481,7 +481,7 @@ public class FeaturesTests : GameTest
 		Run(1f);
 		Assert.IsType<BoardMouseMatchingState>(board.MouseState);
 		Assert.Empty(board.PowerUpWorker.GetAAction());
-		Assert.False(board.GetCell(8, 1).Locked);
+		Assert.False(board.GetCell(hits, 1).Locked);
 	}
 
 	[Fact]
